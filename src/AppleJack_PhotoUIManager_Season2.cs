@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class AppleJack_PhotoUIManager_Season2 : PhotoUIManager {
+		
+}

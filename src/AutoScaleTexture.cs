@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class AutoScaleTexture : MonoBehaviour
+{
+    public float originalWidth;
+    public float originalHeight;
+    public bool ScaleOnStart = true;
+
+    private void Start()
+    {
+        if (ScaleOnStart) ScaleTexture(originalWidth, originalHeight);
+    }
+
+    public void ScaleTexture(float oW, float oH)
+    {
+        tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
+        // Resets the scale first, so the bounds are measured at natural size and repeated calls do
+        // not compound.
+        component.scale = new Vector3(1f, 1f, 1f);
+        // This stretches without keeping the aspect ratio. A 50-wide sprite with oW of 100 gets an
+        // x scale of 2.
+        float x = oW / component.GetBounds().size.x;
+        float y = oH / component.GetBounds().size.y;
+        component.scale = new Vector3(x, y, 1f);
+    }
+
+    public void RevertTexture()
+    {
+        tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
+        component.scale = new Vector3(1f, 1f, 1f);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses LandingFateInteraction behaviour unchanged.
+/// </summary>
+public class PinkiePie_Instrument : LandingFateInteraction 
+{
+}

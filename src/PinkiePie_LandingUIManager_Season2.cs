@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses LandingUIManager behaviour unchanged.
+/// </summary>
+public class PinkiePie_LandingUIManager_Season2 : LandingUIManager 
+{
+}

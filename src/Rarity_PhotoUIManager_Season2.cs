@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Season-two photo screen for this scene, with no behaviour beyond PhotoUIManager.
+/// </summary>
+public class Rarity_PhotoUIManager_Season2 : PhotoUIManager
+{
+}
