@@ -88,32 +88,32 @@ public class GoodiesUIManager : UIManager {
 		switch(clickedItem.name) {
 		case "Gem1":
 			SoundManager.PlaySound("sfx12_icon_pop");
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 			
 		case "Gem2":
 			SoundManager.PlaySound("sfx12_icon_pop", true, true, 0, 0.75f);
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 			
 		case "Gem3":
 			SoundManager.PlaySound("sfx12_icon_pop", true, true, 0, 0.5f);
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 			
 		case "Gem4":
 			SoundManager.PlaySound("sfx12_icon_pop", true, true, 0, 1.25f);
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 			
 		case "Gem5":
 			SoundManager.PlaySound("sfx12_icon_pop", true, true, 0, 1.5f);
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 		
 		case "Gem6":
 			SoundManager.PlaySound("sfx12_icon_pop", true, true, 0, 1.75f);
-			clickedItem.transform.Find("Sparkle").GetComponent<Sparkle>().PlaySparkle();
+			clickedItem.transform.Find("Sparkle").GetComponent<LandingSparkle>().PlaySparkle();
 			break;
 		}
 	}

@@ -401,7 +401,7 @@ public class PulloutMenu : MonoBehaviour {
     void ClosePopup()
     {
         tk2dSlicedSprite fade = Popup.GetComponent<tk2dSlicedSprite>();
-        fade.DOToAlpha(()=>fade.color,x=>fade.color=x, 0f, .5f)
+        DOTween.ToAlpha(()=>fade.color,x=>fade.color=x, 0f, .5f)
             .SetEase(Ease.OutQuad);
 
         Popup.transform.Find("BG").DOScale(Vector3.zero, .5f)
@@ -436,7 +436,7 @@ public class PulloutMenu : MonoBehaviour {
         AddButton(Popup.transform.Find("BG").Find("CancelButton").GetComponent<tk2dUIItem>());
 
         tk2dSlicedSprite fade = Popup.GetComponent<tk2dSlicedSprite>();
-        fade.DOToAlpha(()=>fade.color,x=>fade.color=x, .75f, .5f)
+        DOTween.ToAlpha(()=>fade.color,x=>fade.color=x, .75f, .5f)
             .SetEase(Ease.OutQuad);
 
         Popup.transform.Find("BG").DOScale(Vector3.one, .5f)
@@ -685,9 +685,9 @@ public class PulloutMenu : MonoBehaviour {
         seq.Join(GameButton.transform.DOLocalMove(GameHome, timer).SetEase(Ease.OutQuad));
         seq.Join(TableButton.transform.DOLocalMove(TableHome, timer).SetEase(Ease.OutQuad));
         seq.Join(LevelBar.transform.DOLocalMove(LevelHome, timer).SetEase(Ease.OutQuad));
-        seq.Join(Fade.DOToAlpha(()=>Fade.color,x=>Fade.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
-        seq.Join(VignetteTop.DOToAlpha(()=>VignetteTop.color,x=>VignetteTop.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
-        seq.Join(VignetteBottom.DOToAlpha(()=>VignetteBottom.color,x=>VignetteBottom.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>Fade.color,x=>Fade.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>VignetteTop.color,x=>VignetteTop.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>VignetteBottom.color,x=>VignetteBottom.color=x, 0.8f, timer).SetEase(Ease.OutQuad));
         seq.Play();
     }
 
@@ -703,7 +703,7 @@ public class PulloutMenu : MonoBehaviour {
             if(!MainController.instance.PartyLocationsVisited.Contains(location))
             {
                 MainController.instance.PartyLocationsVisited.Add(location);
-                SaveManager.SetStarsEarned(1);
+                SaveManager.SetStarsEarned(1, true);
                 return true;
             }
         }
@@ -712,7 +712,7 @@ public class PulloutMenu : MonoBehaviour {
             if(!MainController.instance.PartyLocationsVisited_Season2.Contains(location))
             {
                 MainController.instance.PartyLocationsVisited_Season2.Add(location);
-                SaveManager.SetStarsEarned(1);
+                SaveManager.SetStarsEarned(1, true);
                 return true;
             }
         }
@@ -799,12 +799,12 @@ public class PulloutMenu : MonoBehaviour {
         // gives a level and a bar at 0, not 0.1.
         if(earnedLevel)
         {
-            SaveManager.SetPonyLevel(HostPony, 1);
-            SaveManager.SetPonyXP(HostPony, 0);
+            SaveManager.SetPonyLevel(HostPony, 1, true);
+            SaveManager.SetPonyXP(HostPony, 0, false);
         }
         else
         {
-            SaveManager.SetPonyXP(HostPony, newXPinPercent);
+            SaveManager.SetPonyXP(HostPony, newXPinPercent, false);
         }
 
         // The bar jumps to the old value first, so FillBar animates from the old progress to the
@@ -1004,9 +1004,9 @@ public class PulloutMenu : MonoBehaviour {
         seq.Join(GameButton.transform.DOLocalMove(GameOut, timer).SetEase(Ease.OutQuad));
         seq.Join(TableButton.transform.DOLocalMove(TableOut, timer).SetEase(Ease.OutQuad));
         seq.Join(LevelBar.transform.DOLocalMove(LevelOut, timer).SetEase(Ease.OutQuad));
-        seq.Join(Fade.DOToAlpha(()=>Fade.color,x=>Fade.color=x, 0f, timer).SetEase(Ease.OutQuad));
-        seq.Join(VignetteTop.DOToAlpha(()=>VignetteTop.color,x=>VignetteTop.color=x, 0f, timer).SetEase(Ease.OutQuad));
-        seq.Join(VignetteBottom.DOToAlpha(()=>VignetteBottom.color,x=>VignetteBottom.color=x, 0f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>Fade.color,x=>Fade.color=x, 0f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>VignetteTop.color,x=>VignetteTop.color=x, 0f, timer).SetEase(Ease.OutQuad));
+        seq.Join(DOTween.ToAlpha(()=>VignetteBottom.color,x=>VignetteBottom.color=x, 0f, timer).SetEase(Ease.OutQuad));
         seq.Play();
     }
 

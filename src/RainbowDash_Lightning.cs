@@ -26,7 +26,7 @@ public class RainbowDash_Lightning : MonoBehaviour {
 				return;
 
 			string player = MainController.instance.CurrentPlayers[0];
-			SoundManager.PlaySound(SFXLightning[currentSFXLightning], player, loop:true, fade:true, fadeTime:0.5f);
+			SoundManager.PlaySound(SFXLightning[currentSFXLightning], player, loop:true);
 			currentSFXLightning++;
 
 			if (currentSFXLightning >= SFXLightning.Length)

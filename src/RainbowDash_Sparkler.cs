@@ -23,7 +23,7 @@ public class RainbowDash_Sparkler : LandingInteraction {
 		{
 			if (!string.IsNullOrEmpty(soundToPlay))
 			{
-				SoundManager.PlaySound(soundToPlay, HostPony, loop:true, fade:true, fadeTime:0.5f);
+				SoundManager.PlaySound(soundToPlay, HostPony, loop:true);
 			}
 			
 			Animating = true;

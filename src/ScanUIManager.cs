@@ -193,7 +193,7 @@ public class ScanUIManager : UIManager
             print("scannedPonyCode: " + scannedPonyCode);
             // Check pony Code against save - add to unlock save
             string TestCode = SaveManager.GetCode(scannedPonyCode);
-            SaveManager.SetPonyUnlocked(TestCode, scannedPonyCode);
+            SaveManager.SetPonyUnlocked(TestCode, scannedPonyCode, true);
             // Clearing callbacks first keeps ScanningComplete from running more than once per
             // unlock popup.
             MainController.instance.CleanAllUnlockCallbacks();
@@ -795,7 +795,7 @@ public class ScanUIManager : UIManager
         MainController.instance.CurrentPlayers.Add(host);
         print ("Slot " + MainController.instance.CurrentPlayers.Count + " Added: " + host);
 
-        SaveManager.SetPonyUnlocked(host, 0);
+        SaveManager.SetPonyUnlocked(host, 0, true);
 
         // Fills three random unique guests. Each retry loop only ends if the pool still holds an
         // unused name.

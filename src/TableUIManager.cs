@@ -163,7 +163,7 @@ public class TableUIManager : UIManager
         // Tell the GameManager how many Fingers this scene supports
         UseMultitouch();
         // Should we set the pony buttons active or not
-        if (MainController.instance.scanMode == MainController.ScanMode.Default)
+        if (MainController.instance.scanMode == MainController.ScanMode.Host)
             TableSet = false;
         else
             TableSet = true;
@@ -171,7 +171,7 @@ public class TableUIManager : UIManager
         // Built in both modes so every gift box holds its favor before LoadGifts shows the boxes.
         GenerateFavors();
         SpeechEnabled = true;
-        // In Default scan mode the player seats the plates by hand. In any other mode the seats,
+        // In Host scan mode the player seats the plates by hand. In any other mode the seats,
         // dishes, cups and gifts are laid out at once, and the party starts with no intro
         // animation (animTime 0).
         if (!TableSet)
@@ -1074,14 +1074,14 @@ public class TableUIManager : UIManager
 			List<string> spawnList = new List<string>();
 			List<string> manifestList = new List<string>();
 			
-			manifestList = SaveManager.GetItemManifest("Common", type);
+			manifestList = new List<string>(SaveManager.GetItemManifest("Common", type));
 			foreach (string manifest in manifestList)
 			{
 				if(SaveManager.GetItemUnlocked(manifest))
 					spawnList.Add(manifest);
 			}
 			
-			manifestList = SaveManager.GetItemManifest(HostPony, type);
+			manifestList = new List<string>(SaveManager.GetItemManifest(HostPony, type));
 			foreach (string manifest in manifestList)
 			{
 				if(SaveManager.GetItemUnlocked(manifest))
@@ -1328,7 +1328,7 @@ public class TableUIManager : UIManager
                 go.transform.localPosition = new Vector3(0f, -foodSpacingY, 0f);
             }
 
-            SaveManager.SetItemSeen(HostPony, fkStr, 1);
+            SaveManager.SetItemSeen(HostPony, fkStr, 1, true);
 
             // Load Food/Drink Item
             string cat = fkStr.Split('_')[0];
@@ -1383,7 +1383,7 @@ public class TableUIManager : UIManager
             foodFind.collider.enabled = true;
 
         // Mark New
-        SaveManager.SetItemSeen(HostPony, foodFind.name, 1);
+        SaveManager.SetItemSeen(HostPony, foodFind.name, 1, true);
         if (foodFind.Find("New"))
             Destroy(foodFind.Find("New").gameObject);
 
@@ -1441,7 +1441,7 @@ public class TableUIManager : UIManager
             foodFind.collider.enabled = true;
 
         // Mark New
-        SaveManager.SetItemSeen(HostPony, foodFind.name, 1);
+        SaveManager.SetItemSeen(HostPony, foodFind.name, 1, true);
         if (foodFind.Find("New"))
             Destroy(foodFind.Find("New").gameObject);
 
@@ -1528,7 +1528,7 @@ public class TableUIManager : UIManager
         // the name recorded as seen.
         Transform FavorObj = FindItem(clickedItem.transform.Find("FavorItem"));
 
-        SaveManager.SetItemSeen(HostPony, FavorObj.name, 1);
+        SaveManager.SetItemSeen(HostPony, FavorObj.name, 1, true);
 
         SoundManager.PlaySound("sfx32_open_gift", true, true, 0f, 1f, 0.5f, true);
         string[] VOWords = new [] { "12", "13" };
