@@ -64,13 +64,27 @@ public static class Commands
         switch (words[0])
         {
             case "wait":
-                EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                EngineHost.Run(Number(rest));
                 break;
             case "look":
                 foreach (string seen in Look())
                 {
                     Console.WriteLine(seen);
                 }
+                break;
+            case "tap":
+                Tap(rest);
+                break;
+            case "drag":
+                Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
+                break;
+            case "press":
+                GUI.Press(rest);
+                EngineHost.Step();
+                break;
+            case "scan":
+                Console.WriteLine(Zappar.TrackerStandIn.Scan(rest) ? "the camera sees " + rest : "no camera is tracking");
+                EngineHost.Step();
                 break;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
@@ -90,6 +104,68 @@ public static class Commands
         }
     }
 
+    static float Number(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A finger down and up on the named object's button, a frame apart.</summary>
+    static void Tap(string name)
+    {
+        tk2dUIItem item = Item(name);
+        if (item == null)
+        {
+            return;
+        }
+        Vector2 at = ToScreen(item.transform.position);
+        tk2dUIManager.PressItem(item, at);
+        EngineHost.Step();
+        tk2dUIManager.ReleaseTouch();
+        EngineHost.Step();
+        Console.WriteLine("tapped " + PathOf(item.gameObject));
+    }
+
+    /// <summary>A finger down on the named object, moved over ten frames to a world point, then lifted.</summary>
+    static void Drag(string name, float x, float y)
+    {
+        tk2dUIItem item = Item(name);
+        if (item == null)
+        {
+            return;
+        }
+        Vector2 from = ToScreen(item.transform.position);
+        Vector2 to = ToScreen(new Vector3(x, y, 0f));
+        tk2dUIManager.PressItem(item, from);
+        EngineHost.Step();
+        for (int i = 1; i <= 10; i++)
+        {
+            tk2dUIManager.MoveTouch(Vector2.Lerp(from, to, i / 10f));
+            EngineHost.Step();
+        }
+        tk2dUIManager.ReleaseTouch();
+        EngineHost.Step();
+        Console.WriteLine("dragged " + PathOf(item.gameObject) + " to " + x + "," + y);
+    }
+
+    static tk2dUIItem Item(string name)
+    {
+        GameObject go = Find(name);
+        tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
+        if (item == null)
+        {
+            Console.WriteLine("no button " + name + " on the screen");
+        }
+        return item;
+    }
+
+    /// <summary>Where a world point shows on the screen, through the scene's camera.</summary>
+    static Vector2 ToScreen(Vector3 world)
+    {
+        tk2dCamera tk2d = UnityEngine.Object.FindObjectOfType<tk2dCamera>();
+        Camera cam = tk2d != null ? tk2d.camera : Camera.main;
+        return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : new Vector2(world.x + Screen.width / 2f, world.y + Screen.height / 2f);
+    }
+
     static void SendToAll(string message, object arg)
     {
         foreach (GameObject go in EngineHost.LiveObjects().Where(g => g.activeInHierarchy).ToList())
@@ -104,7 +180,23 @@ public static class Commands
     /// <summary>The screen's stand-in: the loaded scene, then what each active object shows.</summary>
     public static List<string> Look()
     {
-        List<string> seen = new List<string> { "scene: " + Application.loadedLevelName };
+        List<string> seen = EngineHost.OpenScenes.Select(name => "scene: " + name).ToList();
+        foreach (GameObject go in EngineHost.LiveObjects().Where(g => g.activeInHierarchy))
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                string shows = c is tk2dTextMesh text ? "\"" + text.text + "\""
+                    : c is UnityEngine.UI.Text uiText ? "\"" + uiText.text + "\""
+                    : c is tk2dBaseSprite sprite && sprite.CurrentSprite != null ? "[" + sprite.CurrentSprite.name + "]"
+                    : c is tk2dUIItem ? "(button)"
+                    : null;
+                if (!string.IsNullOrEmpty(shows) && shows != "\"\"" && shows != "[]")
+                {
+                    seen.Add("  " + PathOf(go) + " " + shows);
+                }
+            }
+        }
+        seen.AddRange(GUI.LastLabels.Select(label => "  gui: " + label));
         return seen;
     }
 

@@ -93,6 +93,7 @@ namespace UnityEngine
         internal bool started;
         internal bool enableCalled;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal readonly HashSet<string> leftEmpty = new HashSet<string>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

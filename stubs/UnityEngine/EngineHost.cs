@@ -54,6 +54,9 @@ namespace UnityEngine
         /// <summary>Names of every scene loaded so far, additive ones included, in order.</summary>
         public static readonly List<string> LoadedScenes = new List<string>();
 
+        /// <summary>The scenes loaded since the last load that was not additive, that one first.</summary>
+        public static readonly List<string> OpenScenes = new List<string>();
+
         /// <summary>Forgets every object, the time and the saved state read so far: a fresh start of the program.</summary>
         public static void Reset(IEnumerable<Scene> sceneList, string dataPath)
         {
@@ -65,6 +68,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             Errors.Clear();
             LoadedScenes.Clear();
+            OpenScenes.Clear();
             scenes = sceneList.ToList();
             pendingScene = null;
             inFrame = false;
@@ -150,6 +154,12 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Leaves the named serialized fields of a scene script empty, as the scene had them.</summary>
+        public static void LeaveEmpty(MonoBehaviour mb, params string[] fields)
+        {
+            mb.leftEmpty.UnionWith(fields);
+        }
+
         /// <summary>Makes a child of a scene object, inactive until its root activates, holding the given components.</summary>
         public static GameObject SceneChild(GameObject parent, string name, params Type[] components)
         {
@@ -201,8 +211,10 @@ namespace UnityEngine
                 }
                 LoadedLevel = scenes.IndexOf(scene);
                 LoadedLevelName = name;
+                OpenScenes.Clear();
             }
             LoadedScenes.Add(name);
+            OpenScenes.Add(name);
             Console.WriteLine("scene: " + name);
             scene.build();
             foreach (GameObject go in LiveObjects())
@@ -725,7 +737,8 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(mb) != null)
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(mb) != null
+                        || mb.leftEmpty.Contains(f.Name))
                     {
                         continue;
                     }

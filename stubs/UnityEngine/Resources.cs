@@ -1,5 +1,5 @@
 // Stand-in for the engine's Resources: files under the program's Resources/ folder (copied from src/Resources/). A .json,
-// .txt or .xml file is a TextAsset. The art, sound and prefabs are not in the project: a path in a folder that does not ship
+// .txt or .xml file is a TextAsset; a blank .ogg sound placeholder is an AudioClip of length 0. The art, sound and prefabs are not in the project: a path in a folder that does not ship
 // answers with a blank placeholder of the asked type, named after the path; a folder that ships answers only with what it holds.
 using System;
 using System.Diagnostics;
@@ -39,12 +39,19 @@ namespace UnityEngine
             {
                 return EngineHost.BlankAsset(type, name);
             }
-            string file = TextExtensions.Select(e => Path.Combine(dir, name + e)).FirstOrDefault(File.Exists);
-            if (file == null || !type.IsAssignableFrom(typeof(TextAsset)))
+            string file = Directory.GetFiles(dir, name + ".*").FirstOrDefault();
+            Object asset = file == null ? null : Asset(file);
+            return asset != null && type.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        static Object Asset(string file)
+        {
+            string name = Path.GetFileNameWithoutExtension(file);
+            if (TextExtensions.Contains(Path.GetExtension(file)))
             {
-                return null;
+                return new TextAsset { name = name, text = File.ReadAllText(file) };
             }
-            return new TextAsset { name = name, text = File.ReadAllText(file) };
+            return Path.GetExtension(file) == ".ogg" ? EngineHost.BlankAsset(typeof(AudioClip), name) : null;
         }
 
         public static Object[] LoadAll(string path)
@@ -54,8 +61,7 @@ namespace UnityEngine
             {
                 return new Object[0];
             }
-            return Directory.GetFiles(dir).Where(f => TextExtensions.Contains(Path.GetExtension(f)))
-                .Select(f => (Object)new TextAsset { name = Path.GetFileNameWithoutExtension(f), text = File.ReadAllText(f) }).ToArray();
+            return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).Select(Asset).Where(a => a != null).ToArray();
         }
 
         public static AsyncOperation UnloadUnusedAssets()
