@@ -1193,10 +1193,16 @@ public class MainController : MonoBehaviour
 			// Show Unlock
 			if( ReferenceCount > 0) 
 			{
-				// No popup or callback when nothing is new here, unlike UnlockScan, which still
-				// calls the callback.
 				ShowPopup( pony, unlocks );
+				return;
 			}
+		}
+		
+		// As in UnlockScan, the callback fires on every path where no popup is shown, so the
+		// caller is always resumed. With a popup, ClosePopup fires it instead.
+		if( OnUnlockPopupCallback != null )
+		{
+			OnUnlockPopupCallback();
 		}
 	}
 	

@@ -202,9 +202,9 @@ public class SoundManager : MonoBehaviour {
 			if(oneshot){
 				if(delay > 0){
 					source.PlayDelayed(delay);
-					// PlayDelayed starts later, so the start time is stored as Time.time - delay.
+					// PlayDelayed starts later, so the start time is stored as Time.time + delay.
 					// isPlayingSound and isPlayingVoiceover measure elapsed time from this value.
-					timePlaying[name] = Time.time - delay;
+					timePlaying[name] = Time.time + delay;
 				}else{
 					source.PlayOneShot(source.clip);
 					timePlaying[name] = Time.time;
@@ -411,7 +411,7 @@ public class SoundManager : MonoBehaviour {
 		string letD = gameID;
 		string letN = gameID;
 		if(SaveManager.IsSecondaryCharacter(gameID)){
-			letD = "Common";
+			letD = SaveManager.MinorCharacterFolders[gameID];
 		}
 		if(voiceoverholder.transform.Find(letN) == null){
 			GameObject holder = new GameObject(letN);
@@ -420,7 +420,7 @@ public class SoundManager : MonoBehaviour {
 			foreach(Object tdr in source){
 				string vo_n = tdr.name;
 				if(SaveManager.IsSecondaryCharacter(gameID)){
-					// Secondary characters share files from the Common folder. The part after the
+					// Secondary characters share files from their MinorCharacterFolders folder. The part after the
 					// first underscore is kept under the character's lowercase name, so the key
 					// becomes gameid_suffix.
 					string[] x = tdr.name.Split ("_"[0]);

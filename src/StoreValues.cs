@@ -61,7 +61,7 @@ public class StoreValues : MonoBehaviour
         // silent.
         if (sameNamePoniesInChevron == 1)
         {
-            SpeechBubbleUIManager.instance.PlayVO(-1, "9", Slot, false);
+            SpeechBubbleUIManager.instance.PlayVO(-1, "09", Slot, false);
         }
 	}
 
