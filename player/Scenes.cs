@@ -41,16 +41,15 @@ public static partial class Scenes
             }),
             new EngineHost.Scene("Title", () => Screen<TitleUIManager>("TitleUIManager", "PlayButton")),
             new EngineHost.Scene("Loading", () => Root("Loading", typeof(LoadingController))),
-            new EngineHost.Scene("Home", () => Screen<HomeUIManager>("HomeUIManager", ui =>
-            {
-                // The map shows one of four trains by weekday.
-                ui.WorldMap = EngineHost.SceneChild(ui.gameObject, "WorldMap", typeof(MapZoom)).GetComponent<MapZoom>();
-                ui.WorldMap.Trains = Children(ui.WorldMap.gameObject, "Train", 4);
-                // The mailbox holds three letters, Mail1 to Mail3, and nothing else.
-                ui.Mail = EngineHost.NotPlaceholder(EngineHost.SceneChild(ui.gameObject, "Mail")).transform;
-                Children(ui.Mail.gameObject, "Mail", 3);
-            }, "MailButton", "PhotosButton", "PartyButton", "GoodiesButton", "ScanButton", "CreditsButton")),
         };
+        // Each part of the game's scenes is in its own file under Scenes/.
+        scenes.AddRange(HomeScenes());
+        scenes.AddRange(ScanScenes());
+        scenes.AddRange(LandingScenes());
+        scenes.AddRange(TableScenes());
+        scenes.AddRange(GameScenes());
+        scenes.AddRange(PhotoScenes());
+        scenes.AddRange(CollectionScenes());
         return scenes;
     }
 
@@ -68,13 +67,27 @@ public static partial class Scenes
         return Screen<T>(name, null, buttons);
     }
 
-    /// <summary>A screen's manager with its buttons and the other inspector values that setup gives it, activated.</summary>
+    /// <summary>A screen's manager with its buttons and the other inspector values that setup gives it, activated.
+    /// Only the party's screens have a pull-out menu.</summary>
     static T Screen<T>(string name, Action<T> setup, params string[] buttons) where T : UIManager
+    {
+        return Screen<T>(name, false, setup, buttons);
+    }
+
+    /// <summary>A party screen's manager: as Screen, with the pull-out menu (its prefab is a blank one holding PulloutMenu).</summary>
+    static T PartyScreen<T>(string name, Action<T> setup, params string[] buttons) where T : UIManager
+    {
+        return Screen<T>(name, true, setup, buttons);
+    }
+
+    static T Screen<T>(string name, bool pullout, Action<T> setup, params string[] buttons) where T : UIManager
     {
         GameObject go = EngineHost.SceneObject(name, typeof(T));
         T ui = go.GetComponent<T>();
-        // Only the party's screens have a pull-out menu; they set their own.
-        EngineHost.LeaveEmpty(ui, "PulloutPrefab");
+        if (!pullout)
+        {
+            EngineHost.LeaveEmpty(ui, "PulloutPrefab");
+        }
         ui.items = buttons.Select(b => EngineHost.SceneChild(go, b, typeof(tk2dUIItem)).GetComponent<tk2dUIItem>()).ToArray();
         setup?.Invoke(ui);
         EngineHost.Activate(go);

@@ -43,6 +43,14 @@ namespace UnityEngine
             return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
         }
 
+        internal bool Sees(Bounds b)
+        {
+            Vector3 c = transform.position;
+            float h = orthographicSize;
+            float w = h * aspect;
+            return b.max.x >= c.x - w && b.min.x <= c.x + w && b.max.y >= c.y - h && b.min.y <= c.y + h;
+        }
+
         public Ray ScreenPointToRay(Vector3 p)
         {
             return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0f)), Vector3.forward);

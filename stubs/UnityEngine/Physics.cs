@@ -15,9 +15,18 @@ namespace UnityEngine
         /// <summary>The drawn size in local units; sprites set it.</summary>
         public Vector3 localSize;
 
+        /// <summary>Seen by a camera: enabled, active, and within some enabled camera's view (or there is no camera).</summary>
         public bool isVisible
         {
-            get { return enabled && gameObject.activeInHierarchy; }
+            get
+            {
+                if (!enabled || !gameObject.activeInHierarchy)
+                {
+                    return false;
+                }
+                Camera[] cams = Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
+                return cams.Length == 0 || cams.Any(c => c.Sees(bounds));
+            }
         }
 
         public Bounds bounds
