@@ -48,6 +48,7 @@ public static partial class Scenes
         scenes.AddRange(LandingScenes());
         scenes.AddRange(TableScenes());
         scenes.AddRange(GameScenes());
+        scenes.AddRange(MoreGameScenes());
         scenes.AddRange(PhotoScenes());
         scenes.AddRange(CollectionScenes());
         return scenes;

@@ -162,54 +162,31 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Finds an active object by name, or by a path from a root such as "Root/Child".</summary>
+        /// <summary>Finds an active object by name, or by a path of names ("Parent/Child"; from a root when it starts
+        /// with "/").</summary>
         public static GameObject Find(string name)
         {
-            foreach (GameObject root in EngineHost.Roots())
+            string[] parts = name.TrimStart('/').Split('/');
+            foreach (GameObject go in EngineHost.LiveObjects())
             {
-                if (!root.activeInHierarchy)
+                if (go.activeInHierarchy && go.name == parts[parts.Length - 1] && EndsWith(go.transform, parts, name.StartsWith("/")))
                 {
-                    continue;
-                }
-                GameObject found = name.Contains('/') ? FindPath(root, name) : FindName(root, name);
-                if (found != null)
-                {
-                    return found;
+                    return go;
                 }
             }
             return null;
         }
 
-        static GameObject FindName(GameObject go, string name)
+        static bool EndsWith(Transform t, string[] parts, bool fromRoot)
         {
-            if (!go.activeInHierarchy)
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
             {
-                return null;
-            }
-            if (go.name == name)
-            {
-                return go;
-            }
-            foreach (Transform child in go.transform.children)
-            {
-                GameObject found = FindName(child.gameObject, name);
-                if (found != null)
+                if (t == null || t.gameObject.name != parts[i])
                 {
-                    return found;
+                    return false;
                 }
             }
-            return null;
-        }
-
-        static GameObject FindPath(GameObject root, string path)
-        {
-            string[] parts = path.TrimStart('/').Split('/');
-            if (root.name != parts[0])
-            {
-                return null;
-            }
-            Transform t = parts.Length == 1 ? root.transform : root.transform.FindExisting(string.Join("/", parts.Skip(1)));
-            return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+            return !fromRoot || t == null;
         }
 
         /// <summary>Calls the named method on every script of this object, by reflection, as the engine's messages do.</summary>

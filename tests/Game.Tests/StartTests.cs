@@ -1,18 +1,146 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>The run from the start to Home: the expansion gate, the save, the language pack, Title, the back key, pausing,
+/// and the first-visit tutorials.</summary>
 public class StartTests
 {
     [Fact]
-    public void ExpansionGateFetchesTheFileAndGoesOnToInit()
+    public void FirstStartCreatesTheSaveAndReachesTitleInTheFallbackLanguage()
+    {
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+        try
+        {
+            using (GameRun run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+                Assert.True(File.Exists(Path.Combine(run.DataPath, "obb", "main.1.obb")));
+                Assert.Equal(new[] { "Start", "Init", "Splash", "Title" }, EngineHost.LoadedScenes);
+                // No French strings ship, so the game falls back to English.
+                Assert.Equal("en", SaveManager.LANGUAGE);
+                Assert.Equal(1, PlayerPrefs.GetInt("GameSaved"));
+                Assert.Equal(1, PlayerPrefs.GetInt("AppleJack-Level"));
+                Assert.Empty(EngineHost.Errors);
+            }
+            // Quitting writes the save to its file.
+            Assert.Contains("\"GameSaved\"", File.ReadAllText(PlayerPrefs.FilePath));
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = culture;
+        }
+    }
+
+    [Fact]
+    public void SecondStartLoadsTheSaveInsteadOfANewOne()
+    {
+        string data;
+        using (GameRun first = new GameRun())
+        {
+            Assert.True(first.RunUntil(() => Application.loadedLevelName == "Title"));
+            SaveManager.SetPonyLevel("AppleJack", 3, false);
+            data = first.DataPath;
+        }
+        using (GameRun second = new GameRun(dataPath: data))
+        {
+            Assert.True(second.RunUntil(() => Application.loadedLevelName == "Title"));
+            Assert.Equal(3, SaveManager.GetPonyLevel("AppleJack"));
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
+
+    [Fact]
+    public void MissingLanguagePackOffersToGoOnOrQuit()
+    {
+        foreach (string answer in new[] { "AcceptButton", "CancelButton" })
+        {
+            using (GameRun run = new GameRun())
+            {
+                // The device's language pack is not included, so it is fetched from the bundle server, which lacks it.
+                Assert.True(run.RunUntil(() => Application.loadedLevelName == "Init"));
+                InitController.instance.IncludedLanguages = new string[0];
+                Assert.True(run.RunUntil(() => GameObject.Find("Popup") != null, 30f));
+                run.Do("tap " + answer, "wait 10");
+                if (answer == "AcceptButton")
+                {
+                    Assert.Equal("Title", Application.loadedLevelName);
+                }
+                else
+                {
+                    Assert.True(EngineHost.QuitRequested);
+                    Assert.DoesNotContain("Splash", EngineHost.LoadedScenes);
+                }
+                Assert.Empty(EngineHost.Errors);
+            }
+        }
+    }
+
+    [Fact]
+    public void PlayButtonPressesScalesAndFadesThroughLoadingToHome()
     {
         using (GameRun run = new GameRun())
         {
-            Assert.Equal("Start", Application.loadedLevelName);
-            run.Do("wait 2");
-            Assert.True(File.Exists(Path.Combine(run.DataPath, "obb", "main.1.obb")));
-            Assert.Contains("Init", EngineHost.LoadedScenes);
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+            run.Do("wait 1");
+            tk2dUIItem play = GameObject.Find("PlayButton").GetComponent<tk2dUIItem>();
+            tk2dSlicedSprite fade = MainController.instance.fader.GetComponent<tk2dSlicedSprite>();
+
+            // The press shrinks the button to 0.9 in 0.1 s; the release brings it back in 0.25 s and clicks.
+            tk2dUIManager.PressItem(play, Vector2.zero);
+            EngineHost.Run(0.1f + EngineHost.FrameTime);
+            Assert.Equal(Vector3.one * 0.9f, play.transform.localScale);
+            tk2dUIManager.ReleaseTouch();
+            EngineHost.Step();
+            Assert.True(MainController.instance.fader.gameObject.activeSelf);
+            EngineHost.Run(0.25f);
+            Assert.Equal(Vector3.one, play.transform.localScale);
+
+            // The fader reaches full black at the end of its time; then its callback goes to Loading, and on to Home.
+            EngineHost.Run(MainController.instance.faderTime - 0.25f);
+            Assert.Equal(1f, fade.color.a);
+            Assert.True(run.RunUntil(() => EngineHost.OpenScenes.SequenceEqual(new[] { "Loading", "Home" }), 5f));
+            Assert.Equal("Home", MainController.instance.loadedScene);
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
+
+    [Fact]
+    public void FirstHomeVisitShowsTheMailTutorialOnce()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.ToHome();
+            Assert.True(TutorialManager.instance.isTutorial);
+            Assert.Contains("spike_01", PlayerPrefsX.GetStringArray("Tutorials"));
+
+            // The tutorial points at the mailbox and only a tap there closes it: the envelope's tutorial follows.
+            run.Do("tap MailButton", "wait 1");
+            Assert.Contains("Calling Tutorial: spike_03", run.Output);
+
+            MainController.instance.FadeOutToScene("Home");
+            run.Do("wait 5");
+            Assert.Equal(1, run.Output.Split('\n').Count(l => l.Trim() == "Calling Tutorial: spike_01"));
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
+
+    [Fact]
+    public void ResumingAfterTheInvitesExpiredGoesHome()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+            run.Do("wait 1", "pause", "resume", "wait 3");
+            Assert.DoesNotContain("Loading", EngineHost.LoadedScenes);
+
+            // An invite for a day gone by is cleaned up on resume, and the game goes Home.
+            SaveManager.SetInvite(System.DateTime.Now.AddDays(-2).ToShortDateString(), "AppleJack");
+            run.Do("pause", "resume", "wait 5");
+            Assert.Contains("Home", EngineHost.OpenScenes);
             Assert.Empty(EngineHost.Errors);
         }
     }
