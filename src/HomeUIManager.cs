@@ -724,7 +724,7 @@ public class HomeUIManager : UIManager
 		tk2dTextMesh pulloutTextAway = pullout.transform.Find("DaysAwayText").GetComponent<tk2dTextMesh>();
 		UnityEngine.UI.Text pulloutTextCanvas1 = pulloutTextAway.transform.Find("Canvas").Find("Text").GetComponent<UnityEngine.UI.Text>();
 		tk2dTextMesh pulloutTextDay = pullout.transform.Find("DayText").GetComponent<tk2dTextMesh>();
-		UnityEngine.UI.Text pulloutTextCanvas2 = pulloutTextAway.transform.Find("Canvas").Find("Text").GetComponent<UnityEngine.UI.Text>();
+		UnityEngine.UI.Text pulloutTextCanvas2 = pulloutTextDay.transform.Find("Canvas").Find("Text").GetComponent<UnityEngine.UI.Text>();
 		float charWidth;
 
 		// Width is the widest text plus 100 padding. For example, texts 180 and 240 wide give 340.

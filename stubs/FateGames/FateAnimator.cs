@@ -4,7 +4,8 @@
 //     "sequences": [ { "name": "Idle", "duration": 1.5, "loop": "Loop",
 //                      "triggers": [ { "name": "Shine", "time": 0.5 } ] } ] }
 // "default" (the sequence shown before any play; else the first one), "loop" ("Once" or "Loop"; Once if left out;
-// the loop type Play(name) uses) and "triggers" may be left out. A null or blank jsonText answers any sequence name
+// the loop type Play(name) uses) and "triggers" may be left out. A null jsonText is a blank one named after the animated
+// object (the art it stands for). A blank jsonText answers any sequence name
 // with an empty sequence (duration 0), so a Once play of it completes on the next frame.
 using System;
 using System.Collections.Generic;
@@ -99,7 +100,7 @@ public class FateAnimator : MonoBehaviour
     /// <summary>The animation file; null stands for a blank one. A new file shows its default sequence.</summary>
     public TextAsset jsonText
     {
-        get { return json ?? (json = new TextAsset()); }
+        get { return json ?? (json = new TextAsset { name = gameObject.artName ?? gameObject.name }); }
         set
         {
             json = value;

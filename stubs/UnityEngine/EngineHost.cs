@@ -624,6 +624,7 @@ namespace UnityEngine
             copy.activeSelfFlag = original.activeSelfFlag;
             copy.placeholder = original.placeholder;
             copy.placeholderDepth = original.placeholderDepth;
+            copy.artName = original.artName;
             copy.layer = original.layer;
             copy.tag = original.tag;
             map[original] = copy;
@@ -713,6 +714,7 @@ namespace UnityEngine
             {
                 GameObject go = new GameObject(name, true);
                 go.placeholder = true;
+                go.artName = name;
                 Component c = type == typeof(GameObject) ? null : go.GetComponent(type) ?? go.AddComponentInternal(type);
                 return c == null ? go : c;
             }

@@ -18,6 +18,8 @@ namespace UnityEngine
         /// <summary>A prefab or other asset: outside every scene, so none of its scripts run until it is copied.</summary>
         internal bool asset;
         internal int placeholderDepth;
+        /// <summary>For a blank prefab and its copies: the name of the missing art it stands for.</summary>
+        internal string artName;
 
         public int layer;
         public string tag = "Untagged";

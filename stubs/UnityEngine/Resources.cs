@@ -1,5 +1,5 @@
 // Stand-in for the engine's Resources: files under the program's Resources/ folder (copied from src/Resources/). A .json,
-// .txt or .xml file is a TextAsset; a blank .ogg sound placeholder is an AudioClip of length 0. The art, sound and prefabs are not in the project: a path in a folder that does not ship
+// .txt or .xml file is a TextAsset; a blank .ogg sound placeholder is an AudioClip of length 0, a blank .prefab a blank prefab. The art, sound and prefabs are not in the project: a path in a folder that does not ship
 // answers with a blank placeholder of the asked type, named after the path; a folder that ships answers only with what it holds.
 using System;
 using System.Diagnostics;
@@ -51,7 +51,15 @@ namespace UnityEngine
             {
                 return new TextAsset { name = name, text = File.ReadAllText(file) };
             }
-            return Path.GetExtension(file) == ".ogg" ? EngineHost.BlankAsset(typeof(AudioClip), name) : null;
+            switch (Path.GetExtension(file))
+            {
+                case ".ogg":
+                    return EngineHost.BlankAsset(typeof(AudioClip), name);
+                case ".prefab":
+                    return EngineHost.BlankAsset(typeof(GameObject), name);
+                default:
+                    return null;
+            }
         }
 
         public static Object[] LoadAll(string path)

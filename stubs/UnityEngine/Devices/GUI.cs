@@ -10,6 +10,7 @@ namespace UnityEngine
     public static class GUI
     {
         static string pressed;
+        static string lastLabel;
         static List<string> drawing = new List<string>();
         static List<string> lastLabels = new List<string>();
 
@@ -22,7 +23,8 @@ namespace UnityEngine
             get { return lastLabels; }
         }
 
-        /// <summary>The start's press: in the next OnGUI pass, the first button with this label answers true.</summary>
+        /// <summary>The start's press: in the next OnGUI pass, the first button with this label answers true ("NAME/LABEL":
+        /// the first one drawn after the label NAME).</summary>
         public static void Press(string label)
         {
             pressed = label;
@@ -33,10 +35,16 @@ namespace UnityEngine
             drawing.Add(text);
         }
 
+        internal static void DrawnLabel(string text)
+        {
+            Drawn(text);
+            lastLabel = text;
+        }
+
         internal static bool Clicked(string text)
         {
             Drawn(text);
-            if (pressed == null || text != pressed)
+            if (pressed == null || (text != pressed && lastLabel + "/" + text != pressed))
             {
                 return false;
             }
@@ -53,6 +61,7 @@ namespace UnityEngine
             EngineHost.GUIPass = scripts =>
             {
                 drawing = new List<string>();
+                lastLabel = null;
                 pass(scripts);
                 lastLabels = drawing;
                 pressed = null;
@@ -77,12 +86,12 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
-            GUI.Drawn(text);
+            GUI.DrawnLabel(text);
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            GUI.Drawn(text);
+            GUI.DrawnLabel(text);
         }
 
         /// <summary>Nobody drags it: the value stays.</summary>
