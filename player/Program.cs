@@ -207,9 +207,16 @@ public static class Commands
         return parent == null ? go.name : PathOf(parent.gameObject) + "/" + go.name;
     }
 
-    /// <summary>The active object whose name or path ends in the given name.</summary>
+    /// <summary>The active object whose name or path ends in the given name; "NAME#k" is the k-th such object, for
+    /// objects the code names alike (the four plates, say).</summary>
     public static GameObject Find(string name)
     {
-        return EngineHost.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && (PathOf(g) == name || PathOf(g).EndsWith("/" + name)));
+        int k = 1;
+        int hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k))
+        {
+            name = name.Substring(0, hash);
+        }
+        return EngineHost.LiveObjects().Where(g => g.activeInHierarchy && (PathOf(g) == name || PathOf(g).EndsWith("/" + name))).Skip(k - 1).FirstOrDefault();
     }
 }

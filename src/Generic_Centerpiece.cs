@@ -31,17 +31,15 @@ public class Generic_Centerpiece : Centerpiece {
 	}
 	
 	void HandleOnDownUIItem(tk2dUIItem clickedItem){
-		if(MainController.instance.loadedScene.IndexOf("-Table") != -1){
-			// Counted every frame a gem is held, not once per tap.
-			MainController.instance.TableTrackingData["Centerpiece Taps"]++;
-		}
-		
 		// Keeps the note from replaying every frame while the same gem stays held.
 		if(PressedItems.Contains( clickedItem )){
 			return;
 		}
 		
 		PressedItems.Add(clickedItem );
+		if(MainController.instance.loadedScene.IndexOf("-Table") != -1){
+			MainController.instance.TableTrackingData["Centerpiece Taps"]++;
+		}
 		
 		// Gem names must contain exactly one 'm' followed by a number from 1 to 8, e.g. "Gem3"
 		// plays the third sound.

@@ -56,8 +56,7 @@ namespace DG.Tweening
             return active && playing && !complete;
         }
 
-        /// <summary>Stops the tween for good; with complete it first jumps to its end and runs its callbacks.</summary>
-        public void Kill(bool complete = false)
+        internal void Stop(bool complete)
         {
             if (!active)
             {
@@ -513,6 +512,15 @@ namespace DG.Tweening
     /// <summary>The controls that chain.</summary>
     public static class TweenExtensions
     {
+        /// <summary>Stops the tween for good; with complete it first jumps to its end and runs its callbacks. Nothing on null.</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.Stop(complete);
+            }
+        }
+
         public static T Play<T>(this T t) where T : Tween
         {
             t.playing = true;
