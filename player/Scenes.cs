@@ -29,6 +29,12 @@ public static partial class Scenes
             {
                 // The persistent managers: MainController keeps its whole object across scene loads.
                 GameObject main = EngineHost.SceneObject("MainController", typeof(MainController));
+                // The unlock popup's two buttons exist before the level-up tutorial points at them.
+                GameObject popup = (GameObject)EngineHost.BlankAsset(typeof(GameObject), "PopupUnlock");
+                GameObject popupBG = EngineHost.SceneChild(popup, "BG");
+                EngineHost.SceneChild(popupBG, "ConfirmLevelButton", typeof(tk2dUIItem));
+                EngineHost.SceneChild(popupBG, "ConfirmItemButton", typeof(tk2dUIItem));
+                main.GetComponent<MainController>().PopupUnlock = popup;
                 EngineHost.SceneChild(main, "HighlightManager", typeof(HighlightManager));
                 TutorialManager tutorial = EngineHost.SceneChild(main, "TutorialManager", typeof(TutorialManager)).GetComponent<TutorialManager>();
                 // The bubble hangs from anchors at the screen's top and bottom edges.

@@ -25,6 +25,6 @@ public class PinkiePie_Light : LandingInteraction
         Glow.enabled = isEnabled;
         Filament.enabled = isEnabled;
 
-        base.Animate();
+        AnimateComplete();
     }
 }

@@ -948,11 +948,11 @@ public class PulloutMenu : MonoBehaviour {
     {
         Animating = false;
 
-        if(!TutorialManager.instance.CallTutorial("spike_12"))
+        if(!TutorialManager.instance.CallTutorial("spike_12", true))
         {
-            if(!TutorialManager.instance.CallTutorial("spike_16"))
+            if(!TutorialManager.instance.CallTutorial("spike_16", true))
             {
-                TutorialManager.instance.CallTutorial("spike_19");
+                TutorialManager.instance.CallTutorial("spike_19", true);
             }
         }
     }
