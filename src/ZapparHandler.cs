@@ -233,10 +233,12 @@ public class ZapparHandler : MonoBehaviour {
 	#region Cleanup
 	/// <summary>
 	/// Stops startup, unhooks every handler, and destroys the ZapparTexture object. After this,
-	/// zappar is null, so OnGUI and OnApplicationPause must not run.
+	/// zappar is null, so the handler is disabled (Update and OnGUI read it) and OnApplicationPause
+	/// must not run.
 	/// </summary>
 	public void Cleanup() {
 		StopCoroutine("ZapparStart");
+		enabled = false;
 
 		StopScanning();
 
