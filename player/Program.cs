@@ -181,13 +181,13 @@ public static class Commands
     public static List<string> Look()
     {
         List<string> seen = EngineHost.OpenScenes.Select(name => "scene: " + name).ToList();
-        foreach (GameObject go in EngineHost.LiveObjects().Where(g => g.activeInHierarchy))
+        foreach (GameObject go in EngineHost.LiveObjects().Where(g => g.activeInHierarchy && Shown(g)))
         {
             foreach (Component c in go.GetComponents<Component>())
             {
-                string shows = c is tk2dTextMesh text ? "\"" + text.text + "\""
+                string shows = c is tk2dTextMesh text && text.color.a > 0f ? "\"" + text.text + "\""
                     : c is UnityEngine.UI.Text uiText ? "\"" + uiText.text + "\""
-                    : c is tk2dBaseSprite sprite && sprite.CurrentSprite != null ? "[" + sprite.CurrentSprite.name + "]"
+                    : c is tk2dBaseSprite sprite && sprite.color.a > 0f && sprite.CurrentSprite != null ? "[" + sprite.CurrentSprite.name + "]"
                     : c is tk2dUIItem ? "(button)"
                     : null;
                 if (!string.IsNullOrEmpty(shows) && shows != "\"\"" && shows != "[]")
@@ -198,6 +198,14 @@ public static class Commands
         }
         seen.AddRange(GUI.LastLabels.Select(label => "  gui: " + label));
         return seen;
+    }
+
+    /// <summary>Not scaled away to nothing and not hidden by its renderer.</summary>
+    static bool Shown(GameObject go)
+    {
+        Vector3 scale = go.transform.lossyScale;
+        Renderer renderer = go.GetComponents<Renderer>().FirstOrDefault();
+        return scale.x != 0f && scale.y != 0f && (renderer == null || renderer.enabled);
     }
 
     /// <summary>The path of an object from its root, as "Root/Child/Grandchild".</summary>

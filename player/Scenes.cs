@@ -35,6 +35,10 @@ public static partial class Scenes
                 EngineHost.SceneChild(popupBG, "ConfirmLevelButton", typeof(tk2dUIItem));
                 EngineHost.SceneChild(popupBG, "ConfirmItemButton", typeof(tk2dUIItem));
                 main.GetComponent<MainController>().PopupUnlock = popup;
+                // The loading pun shows on the fader, which is hidden between fades.
+                GameObject fader = EngineHost.SceneChild(main, "fader");
+                main.GetComponent<MainController>().fader = fader.transform;
+                main.GetComponent<MainController>().punText = EngineHost.SceneChild(fader, "punText", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
                 EngineHost.SceneChild(main, "HighlightManager", typeof(HighlightManager));
                 TutorialManager tutorial = EngineHost.SceneChild(main, "TutorialManager", typeof(TutorialManager)).GetComponent<TutorialManager>();
                 // The bubble hangs from anchors at the screen's top and bottom edges.

@@ -292,8 +292,10 @@ public class Generic_Game2UIManager_Season3 : GameUIManager
 		if(SpawnTimer < SpawnTime) return;
 		SpawnTimer = 0f;
 		
-		GameObject obj = Instantiate(FoodPrefabs[UnityEngine.Random.Range(0, FoodPrefabs.Length)]) as GameObject;
-		obj.name = "Food";
+		GameObject prefab = FoodPrefabs[UnityEngine.Random.Range(0, FoodPrefabs.Length)];
+		GameObject obj = Instantiate(prefab) as GameObject;
+		// Named after its prefab: the squirt sound tells a waffle by its treat's name.
+		obj.name = prefab.name;
 		obj.transform.SetParent(FoodContainer);
 		
 		Renderer rend = obj.GetComponent<Renderer>();

@@ -534,13 +534,11 @@ public class Generic_GameUIManager : GameUIManager {
 		bool hit = Random.value <= accuracy;
 		foreach(Transform t in Consoles[slot]){
 			string spriteName = t.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name;
-			// A miss taps the first gem that is not current; a hit taps the first child. This
-			// relies on the current gem coming first among the console's children, since a hit
-			// breaks on index 0.
-			if(spriteName==CurrentGem && !hit){
+			// A hit taps the current gem; a miss taps the first gem that is not current.
+			if(spriteName==CurrentGem && hit){
 				HandleGemDown(t.GetComponent<tk2dUIItem>());
 				break;
-			}else if(hit){
+			}else if(spriteName!=CurrentGem && !hit){
 				HandleGemDown(t.GetComponent<tk2dUIItem>());
 				break;
 			}

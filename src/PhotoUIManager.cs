@@ -74,7 +74,7 @@ public class PhotoUIManager: UIManager
         }
         else
         {
-            if (!TutorialManager.instance.CallTutorial("spike_20"))
+            if (!TutorialManager.instance.CallTutorial("spike_20", true))
             {
                 string who = MainController.instance.CurrentPlayers[0];
                 SoundManager.PlayVoiceOver(who.ToLower() + "_27", who);

@@ -383,8 +383,8 @@ public class PhotobookOverlay : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Leaves the album. Characters in the minor list share the generic photo scene, and other
-	/// characters load "&lt;player&gt;-Photo" or the Season 2 variant.
+	/// Leaves the album. Characters in the minor list share the generic photo scene, Celestia has only
+	/// "PrincessCelestia-Photo", and other characters load "&lt;player&gt;-Photo" or the Season 2 variant.
 	/// </summary>
 	private void HandleClose() {
 		if (Animating) {
@@ -404,7 +404,7 @@ public class PhotobookOverlay : MonoBehaviour {
 				return;
 			}
 		}
-		if (MainController.instance.CalendarSeason == 1) {
+		if (MainController.instance.CalendarSeason == 1 || player == "PrincessCelestia") {
 			Application.LoadLevel(player + "-Photo");
 		} else if (MainController.instance.CalendarSeason == 2) {
 			Application.LoadLevel(player + "-Photo_Season2");

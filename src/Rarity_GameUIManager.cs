@@ -326,9 +326,9 @@ public class Rarity_GameUIManager : GameUIManager
                 break;
         }
         SoundManager.PlaySound("sfx_games_rarity_01",HostPony, true, true, 0, UnityEngine.Random.Range(.9f, 1.1f), .2f, false);
-        // Every slot uses travelTime1 here, so the per-path times for slots 2 to 4 do not affect
-        // the move.
-        clickedItem.transform.DOMove(new Vector3(pathOrder[Needle.CurrentPath].x, pathOrder[Needle.CurrentPath].y, clickedItem.transform.position.z), travelTime1 ).SetEase(Ease.OutCubic).OnComplete(()=>{NeedleTweenComplete(clickedItem);});
+        // Each needle moves with its own path's time per stitch.
+        float travelTime = new float[] { travelTime1, travelTime2, travelTime3, travelTime4 }[Needle.Slot];
+        clickedItem.transform.DOMove(new Vector3(pathOrder[Needle.CurrentPath].x, pathOrder[Needle.CurrentPath].y, clickedItem.transform.position.z), travelTime ).SetEase(Ease.OutCubic).OnComplete(()=>{NeedleTweenComplete(clickedItem);});
     }
 
     private void NeedleTweenComplete(tk2dUIItem clickedItem){

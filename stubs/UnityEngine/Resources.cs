@@ -2,6 +2,7 @@
 // .txt or .xml file is a TextAsset; a blank .ogg sound placeholder is an AudioClip of length 0, a blank .prefab a blank prefab. The art, sound and prefabs are not in the project: a path in a folder that does not ship
 // answers with a blank placeholder of the asked type, named after the path; a folder that ships answers only with what it holds.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,15 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] TextExtensions = { ".json", ".txt", ".xml" };
+
+        /// <summary>Prefabs whose art does not ship but whose make-up the code reads, built by the start for their paths
+        /// (a scene's entry sets them); cleared on a fresh start.</summary>
+        public static readonly Dictionary<string, Object> Prefabs = new Dictionary<string, Object>();
+
+        static Resources()
+        {
+            EngineHost.Resetting += Prefabs.Clear;
+        }
 
         public static string Root
         {
@@ -33,6 +43,10 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            if (Prefabs.TryGetValue(path, out Object prefab))
+            {
+                return prefab;
+            }
             string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             string name = Path.GetFileName(path);
             if (!Directory.Exists(dir))
