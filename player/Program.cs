@@ -78,6 +78,9 @@ public static class Commands
             case "drag":
                 Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
                 break;
+            case "hold":
+                Hold(words[1], words[2], Number(words[3]));
+                break;
             case "press":
                 GUI.Press(rest);
                 EngineHost.Step();
@@ -147,10 +150,31 @@ public static class Commands
         Console.WriteLine("dragged " + PathOf(item.gameObject) + " to " + x + "," + y);
     }
 
+    /// <summary>A finger down on the named object that follows another object for some seconds, then lifts.</summary>
+    static void Hold(string name, string target, float seconds)
+    {
+        tk2dUIItem item = Item(name);
+        GameObject follow = Find(target);
+        if (item == null || follow == null)
+        {
+            return;
+        }
+        tk2dUIManager.PressItem(item, ToScreen(item.transform.position));
+        EngineHost.Step();
+        for (float t = 0f; t < seconds; t += EngineHost.FrameTime)
+        {
+            tk2dUIManager.MoveTouch(ToScreen(follow.transform.position));
+            EngineHost.Step();
+        }
+        tk2dUIManager.ReleaseTouch();
+        EngineHost.Step();
+        Console.WriteLine("held " + PathOf(item.gameObject) + " on " + PathOf(follow) + " for " + seconds + " s");
+    }
+
     static tk2dUIItem Item(string name)
     {
-        GameObject go = Find(name);
-        tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
+        GameObject go = Find(name, g => g.GetComponents<tk2dUIItem>().Length > 0);
+        tk2dUIItem item = go == null ? null : go.GetComponents<tk2dUIItem>()[0];
         if (item == null)
         {
             Console.WriteLine("no button " + name + " on the screen");
@@ -219,12 +243,18 @@ public static class Commands
     /// objects the code names alike (the four plates, say).</summary>
     public static GameObject Find(string name)
     {
+        return Find(name, g => true);
+    }
+
+    static GameObject Find(string name, Func<GameObject, bool> which)
+    {
         int k = 1;
         int hash = name.LastIndexOf('#');
         if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k))
         {
             name = name.Substring(0, hash);
         }
-        return EngineHost.LiveObjects().Where(g => g.activeInHierarchy && (PathOf(g) == name || PathOf(g).EndsWith("/" + name))).Skip(k - 1).FirstOrDefault();
+        return EngineHost.LiveObjects().Where(g => g.activeInHierarchy && (PathOf(g) == name || PathOf(g).EndsWith("/" + name)) && which(g))
+            .Skip(k - 1).FirstOrDefault();
     }
 }

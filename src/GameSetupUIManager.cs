@@ -276,7 +276,7 @@ public class GameSetupUIManager : MonoBehaviour {
 			{
 				dist = Vector2.Distance(corner.transform.position, icon.transform.position);
 				// Snap radius of 300 world units, measured in the XY plane only.
-				if(dist<300f)
+				if(dist<300f && string.IsNullOrEmpty(corner.Pony))
 				{
 					AttachCorner(corner, icon, false);
 					return;
