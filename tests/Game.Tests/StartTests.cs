@@ -144,4 +144,26 @@ public class StartTests
             Assert.Empty(EngineHost.Errors);
         }
     }
+
+    [Fact]
+    public void BackKeyLeavesAScreenForItsFixedPlaceOrTheOneBeforeTheScanner()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.ToHome();
+            TutorialManager.instance.StopTutorial();
+            MainController.instance.FadeOutToScene("Goodies");
+            Assert.True(run.RunUntil(() => EngineHost.OpenScenes.Contains("Goodies")));
+            run.Do("wait 2");
+            MainController.instance.FadeOutToScene("PonyZappar");
+            Assert.True(run.RunUntil(() => EngineHost.OpenScenes.Contains("PonyZappar")));
+
+            // The code scanner goes back where it came from; the collection goes Home.
+            run.Do("wait 2", "key Escape", "wait 3");
+            Assert.Contains("Goodies", EngineHost.OpenScenes);
+            run.Do("wait 1", "key Escape", "wait 3");
+            Assert.Contains("Home", EngineHost.OpenScenes);
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
 }
