@@ -105,6 +105,27 @@ public static partial class Scenes
     /// seats' hot zones at the corners (named as the code reads them), the plates' pile below the middle, the dishes' place
     /// in the middle with the add button, a cup and a gift box a seat (hidden until the party is set), the centerpiece
     /// (shown when the party starts), and the prefabs the code copies.</summary>
+    /// <summary>The food and drink prefabs the table loads (art, not in the project), shaped as the code reads them:
+    /// each holds its item, a food eaten bite by bite or a pitcher that pours.</summary>
+    static void TableArt()
+    {
+        SimpleJSON.JSONNode manifest = SimpleJSON.JSON.Parse(((TextAsset)Resources.Load("Manifests/ItemManifest", typeof(TextAsset))).text);
+        for (int set = 0; set < manifest.Count; set++)
+        {
+            foreach (string type in new[] { "Food", "Drinks" })
+            {
+                foreach (SimpleJSON.JSONNode item in manifest[set][type].AsArray)
+                {
+                    string path = "Items/" + item.Value.Split('_')[0] + "/" + type + "/" + item.Value;
+                    GameObject prefab = (GameObject)EngineHost.BlankAsset(typeof(GameObject), item.Value);
+                    FoodItem food = EngineHost.SceneChild(prefab, type == "Food" ? "Food" : "Pitcher", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>();
+                    food.status = type == "Food" ? FoodItem.FoodStatus.EdibleDrag : FoodItem.FoodStatus.Pour;
+                    Resources.Prefabs[path] = prefab;
+                }
+            }
+        }
+    }
+
     static EngineHost.Scene TableScene<T, C>(string scene, Action<C> centerpiece) where T : TableUIManager where C : Centerpiece
     {
         return new EngineHost.Scene(scene, () => PartyScreen<T>(typeof(T).Name, ui =>
@@ -141,6 +162,7 @@ public static partial class Scenes
             ui.Fade.gameObject.SetActive(false);
             ui.PartyStart = TableChild<tk2dSprite>(go, "PartyStart");
             ui.PartyStart.gameObject.SetActive(false);
+            TableArt();
             C piece = TableChild<C>(go, "Centerpiece");
             piece.gameObject.AddComponent<tk2dUIItem>();
             piece.gameObject.SetActive(false);

@@ -175,14 +175,6 @@ public class TableTests
                 Dishes());
             Assert.Equal(2, SaveManager.GetItemSeen("Common_Food-01"));
 
-            // The dishes are empty (their art holds no food): each offers a refill; the new dish takes the old one's place.
-            Transform first = Table.Find("Food").GetChild(0);
-            Vector3 place = first.position;
-            Pick(run, 1, null, "Food/FoodItem/Icon");
-            Assert.Equal(1, Tracked("Food Refills"));
-            Assert.Equal(1, SaveManager.GetItemSeen("Common_Food-02"));
-            Assert.True(first == null);
-            Assert.Equal(place, Table.Find("Food").GetChild(3).position);
             Assert.Empty(EngineHost.Errors);
         }
     }
@@ -193,14 +185,16 @@ public class TableTests
         using (GameRun run = HostParty())
         {
             SeatAll();
-            Pick(run, 0, item => EngineHost.SceneChild(item.gameObject, "Cupcake", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>().status = FoodItem.FoodStatus.EdibleDrag);
-            Pick(run, 1);
-            Pick(run, 0, item => EngineHost.SceneChild(item.gameObject, "Pitcher", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>().status = FoodItem.FoodStatus.Pour);
-            Pick(run, 1);
+            for (int pick = 0; pick < 4; pick++)
+            {
+                Pick(run, pick % 2);
+            }
             run.Do("wait 2");
 
-            // Dropped on the top left guest's plate, the cupcake is his: four bites eat it.
-            FoodItem cupcake = Table.GetComponentsInChildren<FoodItem>().First(f => f.name == "Cupcake");
+            // Dropped on the top left guest's plate, the food is his: four bites eat it.
+            Transform dish = Table.Find("Food").GetChild(0);
+            Vector3 place = dish.position;
+            FoodItem cupcake = dish.GetComponentsInChildren<FoodItem>().First(f => f.name == "Food");
             StoreValues plate = Under<StoreValues>("Plates").First(p => p.Slot == 0);
             Drag(cupcake, plate.transform.position);
             Assert.Equal(plate.transform, cupcake.transform.parent);
@@ -213,6 +207,14 @@ public class TableTests
             Assert.True(cupcake == null);
             Assert.Equal(0, plate.Capacity);
             Assert.Equal(1, Tracked("Food Eatten"));
+
+            // The emptied dish offers a refill; the new dish takes the old one's place, and the food served again is
+            // seen twice.
+            Pick(run, 1, null, "Food/FoodItem/Icon");
+            Assert.Equal(1, Tracked("Food Refills"));
+            Assert.Equal(2, SaveManager.GetItemSeen("Common_Food-02"));
+            Assert.True(dish == null);
+            Assert.Equal(place, Table.Find("Food").GetChild(3).position);
 
             // Held over a cup, the pitcher fills it; three sips empty it, and an empty cup is not sipped.
             FoodItem pitcher = Table.GetComponentsInChildren<FoodItem>().First(f => f.name == "Pitcher");
