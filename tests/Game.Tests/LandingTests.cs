@@ -323,4 +323,19 @@ public class LandingTests
             Assert.Empty(EngineHost.Errors);
         }
     }
+
+    [Fact]
+    public void LevelUpWithNothingNewToUnlockGoesStraightOnToTheHomeTutorial()
+    {
+        using (GameRun run = Party("TwilightSparkle", 1, "TwilightSparkle-Landing", tutorials: true))
+        {
+            SaveManager.SetPonyXP("TwilightSparkle", 0.75f, false);
+            SaveManager.GetUnlockedItems("TwilightSparkle", 2).ForEach(SaveManager.SetItemUnlocked);
+            run.Do("tap TabButton", "wait 4");
+            Assert.Equal(2, SaveManager.GetPonyLevel("TwilightSparkle"));
+            Assert.Null(GameObject.Find("Popup"));
+            Assert.Contains("Calling Tutorial: spike_32", run.Output);
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
 }

@@ -166,4 +166,19 @@ public class StartTests
             Assert.Empty(EngineHost.Errors);
         }
     }
+
+    [Fact]
+    public void ADelayedSoundIsNotDoneUntilItsDelayAndLengthHavePassed()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+            // A blank clip lasts no time: a sound delayed by a second is still to play half a second on, and done after it.
+            SoundManager.PlaySound("sfx9_general_tap", true, true, 1f);
+            run.Do("wait 0.5");
+            Assert.True(SoundManager.isPlayingSound("sfx9_general_tap"));
+            run.Do("wait 0.6");
+            Assert.False(SoundManager.isPlayingSound("sfx9_general_tap"));
+        }
+    }
 }
