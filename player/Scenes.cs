@@ -105,6 +105,29 @@ public static partial class Scenes
         return ui;
     }
 
+    /// <summary>A child of a scene object holding one script, which it answers.</summary>
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        return EngineHost.SceneChild(parent, name, typeof(T)).GetComponent<T>();
+    }
+
+    /// <summary>A blank prefab outside the scene, holding the given components.</summary>
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject prefab = (GameObject)EngineHost.BlankAsset(typeof(GameObject), name);
+        foreach (Type t in components)
+        {
+            prefab.AddComponent(t);
+        }
+        return prefab;
+    }
+
+    /// <summary>Seat i's corner (top left, top right, bottom left, bottom right) at the given distances from the middle.</summary>
+    static Vector3 Seat(int i, float x, float y)
+    {
+        return new Vector3(i % 2 == 0 ? -x : x, i < 2 ? y : -y, 0f);
+    }
+
     /// <summary>Numbered children, such as the four seats: "Seat1".."Seat4".</summary>
     static Transform[] Children(GameObject parent, string prefix, int count)
     {

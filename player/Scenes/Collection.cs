@@ -84,12 +84,7 @@ public static partial class Scenes
     /// <summary>A prefab outside the scene holding the given parts and nothing else.</summary>
     static GameObject CollectionPrefab(string name, params Type[] parts)
     {
-        GameObject go = EngineHost.NotPlaceholder((GameObject)EngineHost.BlankAsset(typeof(GameObject), name));
-        foreach (Type t in parts)
-        {
-            go.AddComponent(t);
-        }
-        return go;
+        return EngineHost.NotPlaceholder(Prefab(name, parts));
     }
 
     /// <summary>A part of a prefab, holding the given parts and nothing else.</summary>

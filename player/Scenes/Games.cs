@@ -13,7 +13,7 @@ public static partial class Scenes
             new EngineHost.Scene("AppleJack-Game", () => GamesScreen<AppleJack_GameUIManager>(ui =>
             {
                 // Apples are copies of a prefab (a scene object would be found by name before them).
-                ui.Apple = GamesPrefab("Apple");
+                ui.Apple = Prefab("Apple");
                 // Each seat's basket is the drop point of its bucket.
                 ui.DropPoints = GamesFour(ui.gameObject, "Bucket", Vector2.zero, typeof(AppleJack_Bucket))
                     .Select(b => EngineHost.SceneChild(b, "DropPoint").transform).ToArray();
@@ -28,8 +28,8 @@ public static partial class Scenes
                     ui.Buckets[i].Slot = i;
                 }
                 // A bunny eats the thrown food its trigger meets.
-                ui.BunnyPrefab = GamesBody(GamesPrefab("Bunny", typeof(Fluttershy_Bunny)), 150f);
-                ui.FoodPrefab = GamesBody(GamesPrefab("Food", typeof(Fluttershy_Food), typeof(tk2dUIItem)), 60f);
+                ui.BunnyPrefab = GamesBody(Prefab("Bunny", typeof(Fluttershy_Bunny)), 150f);
+                ui.FoodPrefab = GamesBody(Prefab("Food", typeof(Fluttershy_Food), typeof(tk2dUIItem)), 60f);
             })),
             new EngineHost.Scene("PinkiePie-Game", () => GamesScreen<PinkiePie_GameUIManager>(ui =>
             {
@@ -63,8 +63,8 @@ public static partial class Scenes
             EngineHost.SceneChild(camera, "Anchor (MiddleCenter)");
             ui.cam = camera.GetComponent<Camera>();
             // The copies take their prefabs' names; the ending's text is found by its name.
-            ui.CountdownPrefab = GamesPrefab("Countdown", typeof(tk2dTextMesh));
-            ui.EndingTextPrefab = GamesPrefab("EndingText", typeof(tk2dTextMesh));
+            ui.CountdownPrefab = Prefab("Countdown", typeof(tk2dTextMesh));
+            ui.EndingTextPrefab = Prefab("EndingText", typeof(tk2dTextMesh));
             setup(ui);
         });
         GamesSetupRoot(game.cam);
@@ -111,20 +111,9 @@ public static partial class Scenes
         return Enumerable.Range(0, 4).Select(i =>
         {
             GameObject go = EngineHost.SceneChild(parent, prefix + (i + 1), components);
-            go.transform.localPosition = new Vector3(i % 2 == 0 ? -at.x : at.x, i < 2 ? at.y : -at.y, 0f);
+            go.transform.localPosition = Seat(i, at.x, at.y);
             return go;
         }).ToArray();
-    }
-
-    /// <summary>A prefab outside the scene, holding the given scripts.</summary>
-    static GameObject GamesPrefab(string name, params Type[] components)
-    {
-        GameObject go = (GameObject)EngineHost.BlankAsset(typeof(GameObject), name);
-        foreach (Type t in components)
-        {
-            go.AddComponent(t);
-        }
-        return go;
     }
 
     /// <summary>A body that floats (no gravity) with a square trigger of the given side.</summary>

@@ -14,38 +14,38 @@ public static partial class Scenes
             {
                 // Dots drift over the lights, each lighting one that is free.
                 TableChildren<tk2dSprite>(piece.gameObject, "Light", 8);
-                piece.Dot = TablePrefab("Dot", typeof(tk2dSprite));
+                piece.Dot = Prefab("Dot", typeof(tk2dSprite));
             }),
             TableScene<AppleJack_TableUIManager_Season2, AppleJack_Centerpiece_Season2>("AppleJack-Table_Season2", piece =>
             {
                 // The mice, whose names pick their sounds, wait hidden in the hay.
-                piece.Mice = new[] { "LidMouse", "PumpkinMouse1", "PumpkinMouse2" }.Select(m => TableChild<FateAnimator>(piece.gameObject, m)).ToArray();
+                piece.Mice = new[] { "LidMouse", "PumpkinMouse1", "PumpkinMouse2" }.Select(m => Child<FateAnimator>(piece.gameObject, m)).ToArray();
                 foreach (FateAnimator mouse in piece.Mice)
                 {
                     mouse.SetSequence("HayOnly");
                 }
             }),
             TableScene<Fluttershy_TableUIManager, Fluttershy_Centerpiece>("Fluttershy-Table", piece =>
-                piece.Butterfly = TablePrefab("Butterfly")),
+                piece.Butterfly = Prefab("Butterfly")),
             TableScene<Fluttershy_TableUIManager_Season2, Fluttershy_Centerpiece_Season2>("Fluttershy-Table_Season2", piece =>
-                piece.Bee = TablePrefab("Bee")),
+                piece.Bee = Prefab("Bee")),
             TableScene<PinkiePie_TableUIManager, PinkiePie_Centerpiece>("PinkiePie-Table", piece =>
             {
                 // A light (mask) over each bubble point, matched by index.
-                piece.Bubble = TablePrefab("Bubble");
+                piece.Bubble = Prefab("Bubble");
                 piece.BubblePoints = Children(piece.gameObject, "BubblePoint", 3);
                 piece.Masks = Children(piece.gameObject, "Mask", 3).Select(m => m.gameObject).ToArray();
             }),
             TableScene<PinkiePie_TableUIManager_Season2, PinkiePie_Centerpiece_Season2>("PinkiePie-Table_Season2", piece =>
             {
                 // The piñata hangs from its rope and takes hits where the finger lands, through the table's camera.
-                piece.PinataClick = TableChild<tk2dUIItem>(piece.gameObject, "PinataClick");
-                piece.Pinata = TableChild<Rigidbody2D>(piece.gameObject, "Pinata");
+                piece.PinataClick = Child<tk2dUIItem>(piece.gameObject, "PinataClick");
+                piece.Pinata = Child<Rigidbody2D>(piece.gameObject, "Pinata");
                 piece.Pinata.gravityScale = 0f;
                 piece.cam = piece.transform.parent.Find("tk2dCamera").GetComponent<Camera>();
             }),
             TableScene<RainbowDash_TableUIManager, RainbowDash_Centerpiece>("RainbowDash-Table", piece =>
-                piece.Ripple = TablePrefab("Ripple", typeof(tk2dSpriteAnimator))),
+                piece.Ripple = Prefab("Ripple", typeof(tk2dSpriteAnimator))),
             TableScene<RainbowDash_TableUIManager_Season2, RainbowDash_Centerpiece_Season2>("RainbowDash-Table_Season2", piece =>
             {
                 // A trumpet and a cloud at each puff point, in turn.
@@ -64,7 +64,7 @@ public static partial class Scenes
             TableScene<TwilightSparkle_TableUIManager, TwilightSparkle_Centerpiece>("TwilightSparkle-Table", piece =>
             {
                 piece.rays = TableChildren<tk2dSlicedSprite>(piece.gameObject, "Ray", 3);
-                piece.sparkle = TablePrefab("Sparkle");
+                piece.sparkle = Prefab("Sparkle");
             }),
             TableScene<TwilightSparkle_TableUIManager_Season2, TwilightSparkle_Centerpiece_Season2>("TwilightSparkle-Table_Season2", piece =>
                 piece.Crystals = TableChildren<FateAnimator>(piece.gameObject, "Crystal", 3)),
@@ -137,56 +137,50 @@ public static partial class Scenes
             ui.Hotzones = new[] { "PlateGuideUL", "PlateGuideUR", "PlateGuideLL", "PlateGuideLR" }.Select((name, i) =>
             {
                 GameObject zone = EngineHost.SceneChild(go, name, typeof(tk2dSprite));
-                zone.transform.position = TableSeat(i, 700f, 400f);
+                zone.transform.position = Seat(i, 700f, 400f);
                 return zone.transform;
             }).ToArray();
             ui.Plates = EngineHost.SceneChild(go, "Plates").transform;
             ui.Plates.position = new Vector3(0f, -650f, 0f);
             ui.Food = EngineHost.SceneChild(go, "Food").transform;
-            ui.AddItem = TableChild<tk2dUIItem>(go, "AddItem");
+            ui.AddItem = Child<tk2dUIItem>(go, "AddItem");
             EngineHost.SceneChild(ui.AddItem.gameObject, "Icon", typeof(tk2dSprite));
             ui.Cups = EngineHost.SceneChild(go, "Cups").transform;
             ui.Gifts = EngineHost.SceneChild(go, "Gifts").transform;
             for (int i = 0; i < 4; i++)
             {
                 GameObject cup = EngineHost.SceneChild(ui.Cups.gameObject, "Cup" + (i + 1), typeof(Cups), typeof(tk2dUIItem), typeof(tk2dSprite));
-                cup.transform.position = TableSeat(i, 450f, 250f);
+                cup.transform.position = Seat(i, 450f, 250f);
                 cup.GetComponent<Cups>().slot = i;
                 cup.SetActive(false);
                 GameObject gift = EngineHost.SceneChild(ui.Gifts.gameObject, "Gift" + (i + 1), typeof(Gifts), typeof(tk2dUIItem), typeof(tk2dSprite));
-                gift.transform.position = TableSeat(i, 850f, 650f);
+                gift.transform.position = Seat(i, 850f, 650f);
                 gift.GetComponent<Gifts>().Slot = i;
                 gift.SetActive(false);
             }
-            ui.Fade = TableChild<tk2dSlicedSprite>(go, "Fade");
+            ui.Fade = Child<tk2dSlicedSprite>(go, "Fade");
             ui.Fade.gameObject.SetActive(false);
-            ui.PartyStart = TableChild<tk2dSprite>(go, "PartyStart");
+            ui.PartyStart = Child<tk2dSprite>(go, "PartyStart");
             ui.PartyStart.gameObject.SetActive(false);
             TableArt();
-            C piece = TableChild<C>(go, "Centerpiece");
+            C piece = Child<C>(go, "Centerpiece");
             piece.gameObject.AddComponent<tk2dUIItem>();
             piece.gameObject.SetActive(false);
             ui.Centerpiece = piece.gameObject;
             centerpiece(piece);
 
             // A dish: its shadow, and the refill button it shows once emptied.
-            ui.FoodItem = TablePrefab("FoodItem", typeof(tk2dUIItem), typeof(tk2dSprite));
+            ui.FoodItem = Prefab("FoodItem", typeof(tk2dUIItem), typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Shadow", typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Icon", typeof(tk2dUIItem)).SetActive(false);
-            ui.Plate = TablePrefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues));
-            ui.FavorItem = TablePrefab("FavorItem");
-            ui.PartyTextPrefab = TablePrefab("PartyText", typeof(tk2dTextMesh));
-            ui.NewIcon = TablePrefab("New");
-            ui.Stars = TablePrefab("Stars");
-            ui.StarsSmall = TablePrefab("StarsSmall");
-            ui.CrumbDust = TablePrefab("CrumbDust");
+            ui.Plate = Prefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues));
+            ui.FavorItem = Prefab("FavorItem");
+            ui.PartyTextPrefab = Prefab("PartyText", typeof(tk2dTextMesh));
+            ui.NewIcon = Prefab("New");
+            ui.Stars = Prefab("Stars");
+            ui.StarsSmall = Prefab("StarsSmall");
+            ui.CrumbDust = Prefab("CrumbDust");
         }, "PlayButton"));
-    }
-
-    /// <summary>Seat i's corner (top left, top right, bottom left, bottom right) at the given distances from the middle.</summary>
-    static Vector3 TableSeat(int i, float x, float y)
-    {
-        return new Vector3(i % 2 == 0 ? -x : x, i < 2 ? y : -y, 0f);
     }
 
     static Transform TableAround(Transform t, int i, int count, float radius)
@@ -195,24 +189,8 @@ public static partial class Scenes
         return t;
     }
 
-    static T TableChild<T>(GameObject parent, string name) where T : Component
-    {
-        return EngineHost.SceneChild(parent, name, typeof(T)).GetComponent<T>();
-    }
-
     static T[] TableChildren<T>(GameObject parent, string prefix, int count) where T : Component
     {
-        return Enumerable.Range(1, count).Select(i => TableChild<T>(parent, prefix + i)).ToArray();
-    }
-
-    /// <summary>A blank prefab holding the given components.</summary>
-    static GameObject TablePrefab(string name, params Type[] components)
-    {
-        GameObject prefab = (GameObject)EngineHost.BlankAsset(typeof(GameObject), name);
-        foreach (Type t in components)
-        {
-            prefab.AddComponent(t);
-        }
-        return prefab;
+        return Enumerable.Range(1, count).Select(i => Child<T>(parent, prefix + i)).ToArray();
     }
 }
