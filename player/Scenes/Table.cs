@@ -106,7 +106,7 @@ public static partial class Scenes
     /// in the middle with the add button, a cup and a gift box a seat (hidden until the party is set), the centerpiece
     /// (shown when the party starts), and the prefabs the code copies.</summary>
     /// <summary>The food and drink prefabs the table loads (art, not in the project), shaped as the code reads them:
-    /// each holds its item, a food eaten bite by bite or a pitcher that pours.</summary>
+    /// each holds its item, a food eaten bite by bite or a pitcher that pours. Built once a start.</summary>
     static void TableArt()
     {
         SimpleJSON.JSONNode manifest = SimpleJSON.JSON.Parse(((TextAsset)Resources.Load("Manifests/ItemManifest", typeof(TextAsset))).text);
@@ -117,6 +117,10 @@ public static partial class Scenes
                 foreach (SimpleJSON.JSONNode item in manifest[set][type].AsArray)
                 {
                     string path = "Items/" + item.Value.Split('_')[0] + "/" + type + "/" + item.Value;
+                    if (Resources.Prefabs.ContainsKey(path))
+                    {
+                        continue;
+                    }
                     GameObject prefab = (GameObject)EngineHost.BlankAsset(typeof(GameObject), item.Value);
                     FoodItem food = EngineHost.SceneChild(prefab, type == "Food" ? "Food" : "Pitcher", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>();
                     food.status = type == "Food" ? FoodItem.FoodStatus.EdibleDrag : FoodItem.FoodStatus.Pour;
