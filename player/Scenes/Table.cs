@@ -101,18 +101,16 @@ public static partial class Scenes
         };
     }
 
-    /// <summary>A table scene: the manager with the pull-out menu and its PlayButton, the camera the drags go through, the four
-    /// seats' hot zones at the corners (named as the code reads them), the plates' pile below the middle, the dishes' place
-    /// in the middle with the add button, a cup and a gift box a seat (hidden until the party is set), the centerpiece
-    /// (shown when the party starts), and the prefabs the code copies.</summary>
-    /// <summary>The food and drink prefabs the table loads (art, not in the project), shaped as the code reads them:
-    /// each holds its item, a food eaten bite by bite or a pitcher that pours. Built once a start.</summary>
+    /// <summary>The food, drink and favour prefabs the table loads (art, not in the project), shaped as the code reads them
+    /// and holding no more, since the code asks a part what it is by what it holds: each food or drink holds a food eaten
+    /// bite by bite or a pitcher that pours into a cup, each favour animates when tapped (its status named after it).
+    /// Built once a start.</summary>
     static void TableArt()
     {
         SimpleJSON.JSONNode manifest = SimpleJSON.JSON.Parse(((TextAsset)Resources.Load("Manifests/ItemManifest", typeof(TextAsset))).text);
         for (int set = 0; set < manifest.Count; set++)
         {
-            foreach (string type in new[] { "Food", "Drinks" })
+            foreach (string type in new[] { "Food", "Drinks", "Favors" })
             {
                 foreach (SimpleJSON.JSONNode item in manifest[set][type].AsArray)
                 {
@@ -121,15 +119,36 @@ public static partial class Scenes
                     {
                         continue;
                     }
-                    GameObject prefab = (GameObject)EngineHost.BlankAsset(typeof(GameObject), item.Value);
-                    FoodItem food = EngineHost.SceneChild(prefab, type == "Food" ? "Food" : "Pitcher", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>();
-                    food.status = type == "Food" ? FoodItem.FoodStatus.EdibleDrag : FoodItem.FoodStatus.Pour;
+                    GameObject prefab = EngineHost.NotPlaceholder((GameObject)EngineHost.BlankAsset(typeof(GameObject), item.Value));
+                    if (type == "Favors")
+                    {
+                        prefab.AddComponent<tk2dUIItem>();
+                        prefab.AddComponent<FateAnimator>();
+                        Enum.TryParse(item.Value.Replace('-', '_'), out prefab.AddComponent<FavorItem>().status);
+                    }
+                    else
+                    {
+                        GameObject part = EngineHost.NotPlaceholder(EngineHost.SceneChild(prefab, type == "Food" ? "Food" : "Pitcher",
+                            typeof(FoodItem), typeof(tk2dUIItem), typeof(tk2dSprite), typeof(Collider)));
+                        part.GetComponent<FoodItem>().status = type == "Food" ? FoodItem.FoodStatus.EdibleDrag : FoodItem.FoodStatus.Pour;
+                        if (type == "Drinks")
+                        {
+                            // The stream pours from the spout's snap point.
+                            GameObject pour = EngineHost.NotPlaceholder(EngineHost.SceneChild(part, "Pour"));
+                            EngineHost.NotPlaceholder(EngineHost.SceneChild(pour, "Snap"));
+                            EngineHost.NotPlaceholder(EngineHost.SceneChild(pour, "Anim", typeof(tk2dSprite), typeof(tk2dSpriteAnimator)));
+                        }
+                    }
                     Resources.Prefabs[path] = prefab;
                 }
             }
         }
     }
 
+    /// <summary>A table scene: the manager with the pull-out menu and its PlayButton, the camera the drags go through, the four
+    /// seats' hot zones at the corners (named as the code reads them), the plates' pile below the middle, the dishes' place
+    /// in the middle with the add button, a cup and a gift box a seat (hidden until the party is set), the centerpiece
+    /// (shown when the party starts), and the prefabs the code copies.</summary>
     static EngineHost.Scene TableScene<T, C>(string scene, Action<C> centerpiece) where T : TableUIManager where C : Centerpiece
     {
         return new EngineHost.Scene(scene, () => PartyScreen<T>(typeof(T).Name, ui =>
@@ -177,7 +196,7 @@ public static partial class Scenes
             ui.FoodItem = Prefab("FoodItem", typeof(tk2dUIItem), typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Shadow", typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Icon", typeof(tk2dUIItem)).SetActive(false);
-            ui.Plate = Prefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues));
+            ui.Plate = EngineHost.NotPlaceholder(Prefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues)));
             ui.FavorItem = Prefab("FavorItem");
             ui.PartyTextPrefab = Prefab("PartyText", typeof(tk2dTextMesh));
             ui.NewIcon = Prefab("New");

@@ -126,6 +126,8 @@ public class TableTests
             // It can still be seated, and nothing opens the runner before all four are.
             Drag(plate, new Vector3(-700f, 400f, 0f));
             run.Do("tap AddItem", "wait 1");
+            Assert.Equal(TableUIManager.instance.Hotzones[0].position, plate.transform.position);
+            Assert.Contains("applejack_03", run.Output);
             Assert.Null(GameObject.Find("Table Runner"));
             Assert.Empty(EngineHost.Errors);
         }
@@ -199,6 +201,10 @@ public class TableTests
             Drag(cupcake, plate.transform.position);
             Assert.Equal(plate.transform, cupcake.transform.parent);
             Assert.Equal(1, plate.Capacity);
+            // A guest with food on his plate does not ask for some.
+            int said = run.Output.Length;
+            run.Do("wait 16");
+            Assert.DoesNotContain("applejack_06", run.Output.Substring(said));
             for (int bite = 1; bite <= 4; bite++)
             {
                 Drag(cupcake, cupcake.transform.position);
@@ -236,10 +242,12 @@ public class TableTests
             SeatAll();
             Pick(run, 0, item =>
             {
-                GameObject pie = EngineHost.SceneChild(item.gameObject, "Pie", typeof(FoodSplit), typeof(tk2dUIItem));
+                item.gameObject.AddComponent<FoodSplit>();
+                item.gameObject.AddComponent<tk2dUIItem>();
+                item.gameObject.AddComponent<Collider>();
                 foreach (string quarter in new[] { "TLFood", "TRFood", "BLFood", "BRFood" })
                 {
-                    EngineHost.SceneChild(pie, quarter, typeof(FoodItem), typeof(tk2dUIItem));
+                    EngineHost.SceneChild(item.gameObject, quarter, typeof(FoodItem), typeof(tk2dUIItem));
                 }
             });
             Pick(run, 1);
@@ -273,7 +281,11 @@ public class TableTests
             SeatAll();
             Pick(run, 0);
             Pick(run, 1);
-            Pick(run, 0, item => EngineHost.SceneChild(item.gameObject, "Ladle", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>().status = FoodItem.FoodStatus.PourLadel);
+            Pick(run, 0, item =>
+            {
+                EngineHost.SceneChild(item.gameObject, "Bowl");
+                EngineHost.SceneChild(item.gameObject, "Ladle", typeof(FoodItem), typeof(tk2dUIItem)).GetComponent<FoodItem>().status = FoodItem.FoodStatus.PourLadel;
+            });
             Pick(run, 1);
             run.Do("wait 2");
             FoodItem ladle = Table.GetComponentsInChildren<FoodItem>().First(f => f.name == "Ladle");
@@ -305,9 +317,10 @@ public class TableTests
             Assert.Equal(favor, box.transform.Find("FavorItem").GetChild(0).name);
             Assert.Equal(Vector3.one, box.transform.Find("FavorItem").localScale);
             Assert.Equal(1, SaveManager.GetItemSeen(favor));
-            // Opened, the box takes no more taps.
-            run.Do("tap Gift2");
+            // Opened, the box takes no more taps; its favour plays when tapped, and the tap is counted.
+            run.Do("tap Gift2", "tap " + favor);
             Assert.Equal(1, SaveManager.GetItemSeen(favor));
+            Assert.Equal(1, Tracked("Favor Taps"));
             Assert.Empty(EngineHost.Errors);
         }
     }
