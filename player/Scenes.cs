@@ -14,6 +14,7 @@ public static partial class Scenes
         List<EngineHost.Scene> scenes = new List<EngineHost.Scene>
         {
             new EngineHost.Scene("Start", () => Root("GooglePlayController", typeof(GooglePlayController))),
+            FateExampleScene(),
             new EngineHost.Scene("Init", () =>
             {
                 // The sound manager makes its own sources from the sounds that ship (none do).

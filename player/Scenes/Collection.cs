@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>The collection ("Goodies"), "Credits", and the animator's example screen ("FateExample").</summary>
+    /// <summary>The collection ("Goodies") and "Credits".</summary>
     static IEnumerable<EngineHost.Scene> CollectionScenes()
     {
         return new List<EngineHost.Scene>
@@ -52,7 +52,14 @@ public static partial class Scenes
                     link.webView = webView;
                 }
             }, "HomeButton")),
-            new EngineHost.Scene("FateExample", () =>
+        };
+    }
+
+    /// <summary>The animator's example screen ("FateExample"). Its Prev and Next load the scenes beside it in the list, so it
+    /// stands between "Start" and "Init", which each run on their own.</summary>
+    static EngineHost.Scene FateExampleScene()
+    {
+        return new EngineHost.Scene("FateExample", () =>
             {
                 // The example's animators (the scene holds them in no particular order; on screen "Bird" is left,
                 // "Star" in the middle, "Flag" right), each playing a small animation file of its own.
@@ -77,8 +84,7 @@ public static partial class Scenes
                     anim.Play();
                 }
                 Root("FateExampleGUI", typeof(FateExampleGUI));
-            }),
-        };
+            });
     }
 
     /// <summary>A prefab outside the scene holding the given parts and nothing else.</summary>

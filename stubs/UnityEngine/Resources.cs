@@ -29,11 +29,12 @@ namespace UnityEngine
             get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
 
-        /// <summary>The asked type is the one the caller casts the result to (as the engine knows it from the asset's file).</summary>
+        /// <summary>A shipped asset whatever its type, as the engine knows it from the asset's file. Where the folder doesn't
+        /// ship, the blank is of the type the caller casts the result to, a blank prefab where it doesn't cast.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Object Load(string path)
         {
-            return Load(path, CallerCastType(new StackFrame(1, false)) ?? typeof(GameObject));
+            return Load(path, CallerCastType(new StackFrame(1, false)) ?? typeof(Object));
         }
 
         public static T Load<T>(string path) where T : Object
@@ -51,7 +52,7 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             if (!Directory.Exists(dir))
             {
-                return EngineHost.BlankAsset(type, name);
+                return EngineHost.BlankAsset(type == typeof(Object) ? typeof(GameObject) : type, name);
             }
             string file = Directory.GetFiles(dir, name + ".*").FirstOrDefault();
             Object asset = file == null ? null : Asset(file);

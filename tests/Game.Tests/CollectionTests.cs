@@ -174,7 +174,7 @@ public class CollectionTests
     }
 
     [Fact]
-    public void ExampleScreenWorksTheAnimatorsLeftToRightAndNextWrapsToTheFirstScene()
+    public void ExampleScreenWorksTheAnimatorsLeftToRightAndNextGoesOnToTitle()
     {
         using (GameRun run = new GameRun(firstScene: "FateExample"))
         {
@@ -197,22 +197,21 @@ public class CollectionTests
             Assert.False(bird.IsPlaying());
 
             run.Do("press Next >>");
-            Assert.Equal("Start", Application.loadedLevelName);
-            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Init"));
+            Assert.Equal("Init", Application.loadedLevelName);
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
             Assert.Empty(EngineHost.Errors);
         }
     }
 
     [Fact]
-    public void PrevLoadsTheSceneBeforeTheExample()
+    public void PrevLoadsTheSceneBeforeTheExampleAndGoesOnToTitle()
     {
         using (GameRun run = new GameRun(firstScene: "FateExample"))
         {
             run.Do("wait 0.1", "press << Prev");
-            int example = EngineHost.Scenes.ToList().FindIndex(s => s.name == "FateExample");
-            Assert.Equal(example - 1, Application.loadedLevel);
-            // That scene's screen expects the managers that the start's own scenes make first.
-            Assert.All(EngineHost.Errors, e => Assert.Contains("UIManager.Awake", e.StackTrace));
+            Assert.Equal("Start", Application.loadedLevelName);
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+            Assert.Empty(EngineHost.Errors);
         }
     }
 }

@@ -9,9 +9,10 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void FirstStartCreatesTheSaveAndReachesTitleInTheFallbackLanguage()
+    public void FirstStartCreatesTheSaveAndReachesTitleInTheDeviceLanguageOrTheFallback()
     {
         CultureInfo culture = CultureInfo.CurrentUICulture;
+        string french = Path.Combine(Resources.Root, "Localization", "fr_strings.json");
         CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
         try
         {
@@ -28,10 +29,20 @@ public class StartTests
             }
             // Quitting writes the save to its file.
             Assert.Contains("\"GameSaved\"", File.ReadAllText(PlayerPrefs.FilePath));
+
+            // Where the device language's strings ship, it is kept, and its voice pack is asked of the bundle server.
+            File.Copy(Path.Combine(Resources.Root, "Localization", "en_strings.json"), french);
+            using (GameRun run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => GameObject.Find("Popup") != null, 30f));
+                Assert.Equal("fr", SaveManager.LANGUAGE);
+                Assert.Contains("Downloading Asset: fr_vo", run.Output);
+            }
         }
         finally
         {
             CultureInfo.CurrentUICulture = culture;
+            File.Delete(french);
         }
     }
 
