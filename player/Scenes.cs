@@ -123,6 +123,18 @@ public static partial class Scenes
         return prefab;
     }
 
+    /// <summary>A prefab outside the scene holding the given parts and nothing else, for art whose parts the code tests.</summary>
+    static GameObject BarePrefab(string name, params Type[] parts)
+    {
+        return EngineHost.NotPlaceholder(Prefab(name, parts));
+    }
+
+    /// <summary>A child, of a prefab or a scene object, holding the given parts and nothing else (the code fills it).</summary>
+    static GameObject BarePart(GameObject parent, string name, params Type[] parts)
+    {
+        return EngineHost.NotPlaceholder(EngineHost.SceneChild(parent, name, parts));
+    }
+
     /// <summary>Seat i's corner (top left, top right, bottom left, bottom right) at the given distances from the middle.</summary>
     static Vector3 Seat(int i, float x, float y)
     {

@@ -18,20 +18,20 @@ public static partial class Scenes
                 ui.IconScroll.scrollAxes = tk2dUIScrollableArea.Axes.XAxis;
                 ui.IconScroll.contentContainer = EngineHost.SceneChild(ui.IconScroll.gameObject, "Container");
                 ui.Icons = ui.IconScroll.transform;
-                ui.Icon = CollectionPrefab("Icon", typeof(tk2dSpriteFromTexture), typeof(tk2dSprite), typeof(Renderer), typeof(tk2dUIItem));
+                ui.Icon = BarePrefab("Icon", typeof(tk2dSpriteFromTexture), typeof(tk2dSprite), typeof(Renderer), typeof(tk2dUIItem));
                 // A row of the trunk: the code tells favours from food and drinks by a FavorItem on "Item", so the row
                 // holds just its parts (a favour's "Item" is replaced by the favour itself).
-                GameObject row = CollectionPrefab("TrunkItem");
-                CollectionPart(row, "Item", typeof(tk2dSpriteFromTexture), typeof(tk2dSprite), typeof(Renderer));
-                GameObject box = CollectionPart(row, "Mystery", typeof(tk2dSprite), typeof(tk2dUIItem), typeof(TrunkItem));
-                CollectionPart(box, "Icon", typeof(tk2dSprite));
-                CollectionPart(box, "Sparkle", typeof(tk2dSprite), typeof(LandingSparkle));
-                GameObject bg = CollectionPart(row, "BG", typeof(tk2dSprite));
-                GameObject counter = CollectionPart(bg, "Counter", typeof(Renderer));
-                CollectionPart(counter, "Text", typeof(tk2dTextMesh));
-                CollectionPart(counter, "Star", typeof(tk2dSprite));
+                GameObject row = BarePrefab("TrunkItem");
+                BarePart(row, "Item", typeof(tk2dSpriteFromTexture), typeof(tk2dSprite), typeof(Renderer));
+                GameObject box = BarePart(row, "Mystery", typeof(tk2dSprite), typeof(tk2dUIItem), typeof(TrunkItem));
+                BarePart(box, "Icon", typeof(tk2dSprite));
+                BarePart(box, "Sparkle", typeof(tk2dSprite), typeof(LandingSparkle));
+                GameObject bg = BarePart(row, "BG", typeof(tk2dSprite));
+                GameObject counter = BarePart(bg, "Counter", typeof(Renderer));
+                BarePart(counter, "Text", typeof(tk2dTextMesh));
+                BarePart(counter, "Star", typeof(tk2dSprite));
                 // Only a special item's row shows the frill.
-                CollectionPart(bg, "Frill", typeof(tk2dSprite), typeof(Renderer)).SetActive(false);
+                BarePart(bg, "Frill", typeof(tk2dSprite), typeof(Renderer)).SetActive(false);
                 ui.TrunkItem = row;
                 ui.gems = Enumerable.Range(1, 6).Select(i => EngineHost.SceneChild(ui.gameObject, "Gem" + i, typeof(tk2dUIItem)).GetComponent<tk2dUIItem>()).ToArray();
             }, "HomeButton", "ScanButton", "LeftTabButton", "RightTabButton")),
@@ -85,17 +85,5 @@ public static partial class Scenes
                 }
                 Root("FateExampleGUI", typeof(FateExampleGUI));
             });
-    }
-
-    /// <summary>A prefab outside the scene holding the given parts and nothing else.</summary>
-    static GameObject CollectionPrefab(string name, params Type[] parts)
-    {
-        return EngineHost.NotPlaceholder(Prefab(name, parts));
-    }
-
-    /// <summary>A part of a prefab, holding the given parts and nothing else.</summary>
-    static GameObject CollectionPart(GameObject parent, string name, params Type[] parts)
-    {
-        return EngineHost.NotPlaceholder(EngineHost.SceneChild(parent, name, parts));
     }
 }

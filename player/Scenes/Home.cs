@@ -16,7 +16,7 @@ public static partial class Scenes
                 ui.WorldMap = EngineHost.SceneChild(ui.gameObject, "WorldMap", typeof(MapZoom)).GetComponent<MapZoom>();
                 ui.WorldMap.Trains = Children(ui.WorldMap.gameObject, "Train", 4);
                 // The mailbox holds three letters, Mail1 to Mail3, and nothing else.
-                ui.Mail = EngineHost.NotPlaceholder(EngineHost.SceneChild(ui.gameObject, "Mail")).transform;
+                ui.Mail = BarePart(ui.gameObject, "Mail").transform;
                 Children(ui.Mail.gameObject, "Mail", 3);
                 // The opened mail's darkening and the cannon's input blocker are hidden until used.
                 ui.Fade = EngineHost.SceneChild(ui.gameObject, "Fade", typeof(tk2dSlicedSprite)).GetComponent<tk2dSlicedSprite>();

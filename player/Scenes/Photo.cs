@@ -36,8 +36,8 @@ public static partial class Scenes
                 ui.RightTab = ui.items[2].transform;
                 ui.LeftTab = ui.items[3].transform;
                 // The book's pages and dots are what the code puts there.
-                ui.PageContainer = EngineHost.NotPlaceholder(EngineHost.SceneChild(ui.gameObject, "PageContainer")).transform;
-                ui.DotContainer = EngineHost.NotPlaceholder(EngineHost.SceneChild(ui.gameObject, "DotContainer")).transform;
+                ui.PageContainer = BarePart(ui.gameObject, "PageContainer").transform;
+                ui.DotContainer = BarePart(ui.gameObject, "DotContainer").transform;
             }, "HomeButton", "CameraButton", "RightTabButton", "LeftTabButton", "PromptCloseButton")),
             new EngineHost.Scene("PhotoOverlay", () =>
             {
@@ -56,7 +56,7 @@ public static partial class Scenes
                 album.RightTab = items[1].transform;
                 album.LeftTab = items[2].transform;
                 album.Dot = (GameObject)EngineHost.BlankAsset(typeof(GameObject), "Dot");
-                album.DotContainer = EngineHost.NotPlaceholder(EngineHost.SceneChild(go, "DotContainer")).transform;
+                album.DotContainer = BarePart(go, "DotContainer").transform;
                 EngineHost.Activate(go);
             }),
         };

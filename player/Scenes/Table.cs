@@ -119,24 +119,23 @@ public static partial class Scenes
                     {
                         continue;
                     }
-                    GameObject prefab = EngineHost.NotPlaceholder((GameObject)EngineHost.BlankAsset(typeof(GameObject), item.Value));
+                    GameObject prefab;
                     if (type == "Favors")
                     {
-                        prefab.AddComponent<tk2dUIItem>();
-                        prefab.AddComponent<FateAnimator>();
-                        Enum.TryParse(item.Value.Replace('-', '_'), out prefab.AddComponent<FavorItem>().status);
+                        prefab = BarePrefab(item.Value, typeof(tk2dUIItem), typeof(FateAnimator), typeof(FavorItem));
+                        Enum.TryParse(item.Value.Replace('-', '_'), out prefab.GetComponent<FavorItem>().status);
                     }
                     else
                     {
-                        GameObject part = EngineHost.NotPlaceholder(EngineHost.SceneChild(prefab, type == "Food" ? "Food" : "Pitcher",
-                            typeof(FoodItem), typeof(tk2dUIItem), typeof(tk2dSprite), typeof(Collider)));
+                        prefab = BarePrefab(item.Value);
+                        GameObject part = BarePart(prefab, type == "Food" ? "Food" : "Pitcher", typeof(FoodItem), typeof(tk2dUIItem), typeof(tk2dSprite), typeof(Collider));
                         part.GetComponent<FoodItem>().status = type == "Food" ? FoodItem.FoodStatus.EdibleDrag : FoodItem.FoodStatus.Pour;
                         if (type == "Drinks")
                         {
                             // The stream pours from the spout's snap point.
-                            GameObject pour = EngineHost.NotPlaceholder(EngineHost.SceneChild(part, "Pour"));
-                            EngineHost.NotPlaceholder(EngineHost.SceneChild(pour, "Snap"));
-                            EngineHost.NotPlaceholder(EngineHost.SceneChild(pour, "Anim", typeof(tk2dSprite), typeof(tk2dSpriteAnimator)));
+                            GameObject pour = BarePart(part, "Pour");
+                            BarePart(pour, "Snap");
+                            BarePart(pour, "Anim", typeof(tk2dSprite), typeof(tk2dSpriteAnimator));
                         }
                     }
                     Resources.Prefabs[path] = prefab;
@@ -196,7 +195,7 @@ public static partial class Scenes
             ui.FoodItem = Prefab("FoodItem", typeof(tk2dUIItem), typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Shadow", typeof(tk2dSprite));
             EngineHost.SceneChild(ui.FoodItem, "Icon", typeof(tk2dUIItem)).SetActive(false);
-            ui.Plate = EngineHost.NotPlaceholder(Prefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues)));
+            ui.Plate = BarePrefab("Plate", typeof(tk2dSpriteFromTexture), typeof(tk2dUIItem), typeof(StoreValues));
             ui.FavorItem = Prefab("FavorItem");
             ui.PartyTextPrefab = Prefab("PartyText", typeof(tk2dTextMesh));
             ui.NewIcon = Prefab("New");
