@@ -32,7 +32,7 @@ public class AlignRenderBounds : MonoBehaviour
 		}
 		// If the content's centre moved by +2 in x, the object moves by -2 from its start. For
 		// example, a start of 5 gives 3.
-		Vector3 vector = centerX - (bounds.center - centerOffset);
+		Vector3 vector = centerX - (bounds.center - (transform.localPosition - centerX) - centerOffset);
 		transform.localPosition = new Vector3(vector.x, transform.localPosition.y, transform.localPosition.z);
 	}
 }
