@@ -78,8 +78,8 @@ public class AppleJack_Centerpiece : Centerpiece
 		float time = Random.Range(2f, 3f);
 		Transform t = transform.GetChild(Random.Range(0, transform.childCount));
 		tk2dSprite s = t.GetComponent<tk2dSprite>();
-		// Loops until an idle child turns up, so it never ends if every child is tweening.
-		while(DOTween.IsTweening(s))
+		// Loops until an idle light child turns up, so it never ends if every light is tweening.
+		while(t.name == "Dot" || DOTween.IsTweening(s))
 		{
 			t = transform.GetChild(Random.Range(0, transform.childCount));
 			s = t.GetComponent<tk2dSprite>();
@@ -108,7 +108,7 @@ public class AppleJack_Centerpiece : Centerpiece
 
 		GameObject go = Instantiate(Dot) as GameObject;
 		go.name = "Dot";
-		// Dot is parented here, so later spawns can pick it as a light child too.
+		// Dot is parented here; later spawns skip it when picking a light child.
 		go.transform.parent = transform;
 		go.transform.localPosition = new Vector3(pos1.x, pos1.y, depth);
 		go.transform.localScale = Vector3.one * Random.Range(0.75f, 1.5f);
