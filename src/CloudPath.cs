@@ -49,7 +49,8 @@ public class CloudPath : MonoBehaviour
         {
             tk2dSprite sprite = pathPoints[i];
             positionPath[i] = sprite.transform.position;
-            rotationPath[i] = sprite.transform.rotation.eulerAngles;
+            Vector3 euler = sprite.transform.rotation.eulerAngles;
+            rotationPath[i] = i == 0 ? euler : rotationPath[i - 1] + new Vector3(Mathf.DeltaAngle(rotationPath[i - 1].x, euler.x), Mathf.DeltaAngle(rotationPath[i - 1].y, euler.y), Mathf.DeltaAngle(rotationPath[i - 1].z, euler.z));
             scalePath[i] = sprite.transform.localScale;
             sprite.gameObject.SetActive(false);
         }
