@@ -64,6 +64,7 @@ public class FavorItem : MonoBehaviour
 		if (fate == null)
 			return;
 		fate.AnimationCompleted -= AnimComplete;
+		isAnimating = false;
 	}
 	
 	public void HandleSound()
