@@ -16,6 +16,7 @@ public class Fluttershy_Bee : MonoBehaviour
 	private float HorSpeed;
 	private float VerSpeed;
 	private float beeScale;
+	private bool hasBeenVisible;
 	private Vector3 HorDirection = Vector3.right;
 	private Vector3 VerDirection = Vector3.zero;
 	private float HorMin = -10;
@@ -60,8 +61,12 @@ public class Fluttershy_Bee : MonoBehaviour
 			}
 		}
 		
-		// Destroyed as soon as no child renderer is visible.
-		if(!outOfView)
+		// Destroyed once no child renderer is visible after having been seen.
+		if(outOfView)
+		{
+			hasBeenVisible = true;
+		}
+		else if(hasBeenVisible)
 		{
 			Destroy(gameObject);
 		}

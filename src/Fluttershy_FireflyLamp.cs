@@ -17,6 +17,7 @@ public class Fluttershy_FireflyLamp : MonoBehaviour
 	private float DirectionTimer;
 	private float HorSpeed;
 	private float VerSpeed;
+	private bool hasBeenVisible;
 	private Vector3 HorDirection = Vector3.right;
 	private Vector3 VerDirection = Vector3.zero;
 	private float HorMin = -2;
@@ -53,8 +54,8 @@ public class Fluttershy_FireflyLamp : MonoBehaviour
 	private void Update()
 	{
 		var outOfView = false;
-		// The flag is set when any child renderer is visible; when none is, the firefly is
-		// destroyed.
+		// The flag is set when any child renderer is visible; when none is, a firefly that has
+		// been seen is destroyed.
 		var rends = transform.GetComponentsInChildren<Renderer>();
 		foreach(var rend in rends)
 		{
@@ -64,7 +65,11 @@ public class Fluttershy_FireflyLamp : MonoBehaviour
 			}
 		}
 		
-		if(!outOfView)
+		if(outOfView)
+		{
+			hasBeenVisible = true;
+		}
+		else if(hasBeenVisible)
 		{
 			Destroy(gameObject);
 		}

@@ -25,6 +25,7 @@ public class Fluttershy_LandingBee : MonoBehaviour
 	private float VerMin = -5;
 	private float VerMax = 5;
 	private bool isKilling;
+	private bool hasBeenVisible;
 
 	private void Start()
 	{
@@ -76,8 +77,13 @@ public class Fluttershy_LandingBee : MonoBehaviour
 			}
 		}
 		
-		// Destroyed as soon as no child renderer is visible, even during the shrink.
-		if(!outOfView)
+		// Destroyed once no child renderer is visible after having been seen, even during the
+		// shrink.
+		if(outOfView)
+		{
+			hasBeenVisible = true;
+		}
+		else if(hasBeenVisible)
 		{
 			Destroy(gameObject);
 		}
