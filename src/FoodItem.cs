@@ -35,6 +35,7 @@ public class FoodItem : MonoBehaviour
     tk2dSprite shadow;
 
     float InitialRotZ;
+    Sequence wobble;
     [HideInInspector]
     public Vector3 LocalHome;
     [HideInInspector]
@@ -60,6 +61,21 @@ public class FoodItem : MonoBehaviour
     public void SetLocked()
     {
         Locked = true;
+        KillWobble();
+    }
+
+    void OnDestroy()
+    {
+        KillWobble();
+    }
+
+    void KillWobble()
+    {
+        if (wobble != null)
+        {
+            wobble.Kill();
+            wobble = null;
+        }
     }
 
 	void Start ()
@@ -92,7 +108,9 @@ public class FoodItem : MonoBehaviour
     {
         // Wobble is +5, then -5 and back twice, then home, each step 0.1 s, followed by a 4 to 8
         // second pause; the whole sequence repeats forever.
+        KillWobble();
         Sequence s = DOTween.Sequence();
+        wobble = s;
         s.Append(transform.DOLocalRotate(new Vector3(0, 0, InitialRotZ + 5), 0.1f));
         s.Append(transform.DOLocalRotate(new Vector3(0, 0, InitialRotZ - 5), 0.1f).SetLoops(2, LoopType.Yoyo));
         s.Append(transform.DOLocalRotate(new Vector3(0, 0, InitialRotZ), 0.1f));
