@@ -24,10 +24,9 @@ public class Generic_Crystal : LandingFateInteraction
 			// AnimateComplete.
 			Animating = true;
 			isEnabled = !isEnabled;
-			if(isEnabled)
+			if(!isEnabled)
 			{
-				// isEnabled is true on the first tap, yet that branch plays "TapOff"; the flag
-				// only alternates the two branches.
+				// The first tap turns the glow on, so "TapOff" plays on every second tap.
 				SoundManager.StopSound("sfx_landing_s2_generic_06_loop", HostPony);
 				Fate.Play("TapOff", 0f);
 			}

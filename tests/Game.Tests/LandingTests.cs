@@ -192,11 +192,13 @@ public class LandingTests
             run.Do("tap PartyDoor", "wait 0.1");
             Assert.True(door.DragonEye.visible && door.DragonEye.currentSequence.name == "Eye");
 
-            // The crystal's idle and glow loops never end; only its tap sequence does.
+            // The crystal's idle and glow loops never end; only its tap sequences do. The first tap turns the glow on.
             Generic_Crystal crystal = Find<Generic_Crystal>();
-            List<string> crystalDone = Completions(Animate(crystal, "{'name':'IdleLoop','duration':0.5,'loop':'Loop'},{'name':'TapOff','duration':1},{'name':'Tap2','duration':1}"));
+            List<string> crystalDone = Completions(Animate(crystal, "{'name':'IdleLoop','duration':0.5,'loop':'Loop'},{'name':'TapOff','duration':1},{'name':'Tap2','duration':1},{'name':'Tap2IdleLoop','duration':0.5,'loop':'Loop'}"));
             run.Do("tap Crystal", "wait 4");
-            Assert.Equal(new[] { "TapOff" }, crystalDone);
+            Assert.Equal("Tap2IdleLoop", crystal.GetComponent<FateAnimator>().currentSequence.name);
+            run.Do("tap Crystal", "wait 4");
+            Assert.Equal(new[] { "Tap2", "TapOff" }, crystalDone);
             Assert.Equal("IdleLoop", crystal.GetComponent<FateAnimator>().currentSequence.name);
             Assert.False(crystal.Animating);
             Assert.Empty(EngineHost.Errors);
