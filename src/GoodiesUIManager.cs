@@ -175,6 +175,7 @@ public class GoodiesUIManager : UIManager {
 		
 		currentPage = 0;
 		
+		currentPageName = startPage;
 		GenerateIcons();
 
 		// Stops any page build still running so two builds never fill the trunk at once.
@@ -1000,6 +1001,7 @@ public class GoodiesUIManager : UIManager {
 
 	protected override void StopScanning () {
 		base.StopScanning();
+		CleanupItems();
 		
 		SetupGoodies();
 	}
