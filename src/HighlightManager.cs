@@ -62,13 +62,13 @@ public class HighlightManager : MonoBehaviour
 		outer.GetComponent<tk2dSprite>().scale = Vector3.one * size;
 		inner.GetComponent<tk2dSprite>().scale = Vector3.one * size;
 		
-		// One loop lasts 1 second: both rings grow in the first half, the outer shrinks back at
-		// once while the inner shrinks after a 0.5 s delay.
+		// One loop lasts 1 second: both rings grow in the first half and shrink back in the
+		// second half, after 0.5 s.
 		Sequence sequence = DOTween.Sequence();
 		sequence.Append(outer.transform.DOScale(Vector3.one * 1.6f, 0.5f).SetEase(Ease.OutCubic));
 		sequence.Join(inner.transform.DOScale(Vector3.one * 1.3f, 0.5f).SetEase(Ease.InOutCubic));
 		sequence.Join(inner.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.InOutCubic).SetDelay(.5f));
-		sequence.Join(outer.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.InCubic));
+		sequence.Insert(0.5f, outer.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.InCubic));
 		sequence.SetLoops(-1, LoopType.Restart);
 		sequence.Play();
 	}

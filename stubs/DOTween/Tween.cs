@@ -331,6 +331,12 @@ namespace DG.Tweening
             return Place(lastStart, t);
         }
 
+        /// <summary>Starts at the given time on the timeline.</summary>
+        public Sequence Insert(float atPosition, Tween t)
+        {
+            return Place(atPosition, t);
+        }
+
         public Sequence AppendInterval(float interval)
         {
             length += interval;
