@@ -33,11 +33,15 @@ public class PinkiePie_Lamp : LandingInteraction
 
     void UpdateAppearance()
     {
-        // Only the On child is switched; a lamp with no On child still plays its sound and flips
-        // isOn.
+        // Each child is switched only if present; a lamp with neither still plays its sound and
+        // flips isOn.
         if (onState != null)
         {
             onState.gameObject.SetActive(isOn);
+        }
+        if (offState != null)
+        {
+            offState.gameObject.SetActive(!isOn);
         }
     }
 }
