@@ -66,6 +66,12 @@ public class PonyFateManager : MonoBehaviour {
 		CallInteract ();
 	}
 	
+	private void OnEnable() {
+		if (SpecialIdle) {
+			PinkiePie_Cake.instance.OnPonyPopped += PinkieReturns;
+		}
+	}
+
 	private void OnDisable() {
 		if (fate.jsonText.name == "PinkiePie" && PonySeason == 1) {
 			PinkiePie_Cake.instance.OnPonyPopped -= PinkieReturns;
