@@ -64,7 +64,7 @@ public class Rarity_Mouse : MonoBehaviour
 		
 		// Opal enters from whichever edge is nearest: left wall, then right wall, and the ground
 		// otherwise. Each spot is 100 units inside that edge, rotated to face inward.
-		if (distLeft < distBottom)
+		if (distLeft < distBottom && distLeft <= distRight)
 		{
 			Opal.transform.position = new Vector3(WallLeft.position.x + 100, pos.y, Opal.transform.position.z);
 			Opal.transform.rotation = Quaternion.Euler(0f, 0f, -90f);
