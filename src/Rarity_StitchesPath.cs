@@ -83,9 +83,11 @@ public class Rarity_StitchesPath : MonoBehaviour
             remaining.Add(child.gameObject);
         }
 
-        // Capped at the child count, so objects that are not children cannot grow the array past
-        // the remaining list.
-        int totalCount = Mathf.Clamp(objects.Length + fillLimit, 0, remaining.Count);
+        remaining.RemoveAll(o => System.Array.IndexOf(objects, o) >= 0);
+
+        // Seeded entries plus at most the unused children, so objects that are not children cannot
+        // leave the fill loop short of room.
+        int totalCount = objects.Length + Mathf.Clamp(fillLimit, 0, remaining.Count);
         GameObject[] newObjects = new GameObject[totalCount];
         int initialCount = objects.Length;
 
