@@ -311,8 +311,16 @@ public class SaveManager : MonoBehaviour
         GenerateCodes();
         GeneratePitches();
 
-        LANGUAGE = Android_GetSystemLanguageShort();
-        DIALECT = Android_GetSystemLanguage();
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            LANGUAGE = Android_GetSystemLanguageShort();
+            DIALECT = Android_GetSystemLanguage();
+        }
+        else
+        {
+            LANGUAGE = "en";
+            DIALECT = "en";
+        }
         
         switch (DIALECT)
         {
@@ -1183,7 +1191,7 @@ public class SaveManager : MonoBehaviour
         {
             string[] split = PlayerPrefs.GetString(mail).Split("-"[0]);
 
-            return new string[] { split[0], split[1], split[2] };
+            return new string[] { split[0], string.Join("-", split, 1, split.Length - 2), split[split.Length - 1] };
         }
 
         print("Could not find mail: " + mail);
@@ -1984,7 +1992,10 @@ public class SaveManager : MonoBehaviour
             finalInvites.Add(item);
         }
         
-        finalInvites.Add(invite);
+        if (!finalInvites.Contains(invite))
+        {
+            finalInvites.Add(invite);
+        }
 
         PlayerPrefsX.SetStringArray("Invites", finalInvites.ToArray());
 	}
@@ -2000,7 +2011,10 @@ public class SaveManager : MonoBehaviour
 			finalInvites.Add(item);
 		}
 		
-		finalInvites.Add(invite);
+		if (!finalInvites.Contains(invite))
+		{
+			finalInvites.Add(invite);
+		}
 		
 		PlayerPrefsX.SetStringArray("InvitesS2", finalInvites.ToArray());
 	}
@@ -2014,7 +2028,7 @@ public class SaveManager : MonoBehaviour
 		
 		foreach (string s in invites)
         {
-			string[] values = s.Split("-"[0]);
+			string[] values = s.Split(new char[] { '-' }, 2);
 
             if (DateTime.Compare(DateTime.Parse(values[1]), DateTime.Today) >= 0)
             {
@@ -2051,7 +2065,7 @@ public class SaveManager : MonoBehaviour
 		
 		foreach (string s in invites)
 		{
-			string[] values = s.Split("-"[0]);
+			string[] values = s.Split(new char[] { '-' }, 2);
 			
 			if (DateTime.Compare(DateTime.Parse(values[1]), DateTime.Today) >= 0)
 			{

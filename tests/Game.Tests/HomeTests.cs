@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -140,6 +141,35 @@ public class HomeTests
             Assert.Equal(new[] { 2, 4 }, fanned.Select(p => p.Data.Day));
             Assert.Equal(new[] { 0f, 100f }, fanned.Select(p => p.transform.localPosition.x));
             Assert.Empty(EngineHost.Errors);
+        }
+    }
+
+    [Fact]
+    public void DatesWrittenWithDashesExpireTooAndADaysInviteIsListedOnce()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+        try
+        {
+            using (GameRun run = Home(() =>
+            {
+                Returning();
+                SaveManager.SetInvite(Day(-1), "Common", 0);
+                SaveManager.SetInvite(Day(0), "AppleJack", 0);
+                SaveManager.SetInvite(Day(0), "AppleJack", 1);
+                SaveManager.AddMail("Rarity", -2);
+            }))
+            {
+                Assert.Contains("-", Day(0));
+                Assert.Equal(new[] { "Invite-" + Day(0) }, PlayerPrefsX.GetStringArray("Invites"));
+                Assert.False(PlayerPrefs.HasKey("Mail-" + Day(-2)));
+                Assert.NotNull(GameObject.Find("Pins/Pin-Party-1"));
+                Assert.Empty(EngineHost.Errors);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
