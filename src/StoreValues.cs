@@ -24,7 +24,12 @@ public class StoreValues : MonoBehaviour
     [HideInInspector]
     public Transform[] Places = new Transform[3];
 	[HideInInspector]
-	public int burpAmount = UnityEngine.Random.Range (2, 5);
+	public int burpAmount;
+
+	void Awake()
+	{
+		burpAmount = UnityEngine.Random.Range (2, 5);
+	}
 
     private float TutorialIdle;
 
