@@ -451,7 +451,18 @@ public class TableUIManager : UIManager
             if(!SaveManager.DisableTutorials)
                 if (!SaveManager.GetTutorialSeen("spike_16"))
                 {
-                    CloseAddItem(true);
+                    if (tablerunner != null && !TableSet && itemsAdded < 4)
+                        CloseAddItem();
+                    else
+                    {
+                        if (tablerunner != null && AddTarget != null)
+                        {
+                            Transform icon = AddTarget.Find("Icon");
+                            HighlightManager.instance.AddHighlight(icon.gameObject, 1.5f, Vector2.zero, 0);
+                            icon.GetComponent<tk2dUIItem>().OnClickUIItem += OpenRefillItem;
+                        }
+                        CloseAddItem(true);
+                    }
                     PulloutMenu.instance.OpenMenu();
                 }
                 else
@@ -690,7 +701,7 @@ public class TableUIManager : UIManager
                 foreach (Transform t in Hotzones)
                 {
                     // If something is close enough
-                    if (Vector2.Distance(t.position, tmp.transform.position) < snapPlate)
+                    if (Vector2.Distance(t.position, tmp.transform.position) < snapPlate && !HotzoneTaken(t))
                     {
                         // Fade out the glow
                         tk2dSprite Guide = t.GetComponent<tk2dSprite>();
@@ -1060,8 +1071,17 @@ public class TableUIManager : UIManager
         if (itemsAdded < 4)
         {
             HighlightManager.instance.AddHighlight(AddItem.gameObject, 1f, Vector2.zero, 0);
+            AddItem.OnClickUIItem -= OpenAddItem;
             AddItem.OnClickUIItem += OpenAddItem;
         }
+    }
+
+    private bool HotzoneTaken(Transform zone)
+    {
+        foreach (Transform p in Plates)
+            if (p.GetComponent<StoreValues>().HomePosition == zone.position)
+                return true;
+        return false;
     }
 		
 		/// <summary>

@@ -129,6 +129,12 @@ public class TableTests
             Assert.Equal(TableUIManager.instance.Hotzones[0].position, plate.transform.position);
             Assert.Contains("applejack_03", run.Output);
             Assert.Null(GameObject.Find("Table Runner"));
+            // A seat already taken does not take a second plate.
+            StoreValues second = Under<StoreValues>("Plates")[1];
+            Vector3 secondPile = second.transform.position;
+            Drag(second, new Vector3(-700f, 400f, 0f));
+            run.Do("wait 1");
+            Assert.Equal(secondPile, second.transform.position);
             Assert.Empty(EngineHost.Errors);
         }
     }
