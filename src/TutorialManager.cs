@@ -357,6 +357,7 @@ public class TutorialManager : MonoBehaviour
 		if(!isTutorial) return;
 		
 		isTutorial = false;
+		if(ForcedClick && SavedButtonStates != null) RestoreButtonStates();
 		ForcedClick = false;
 		
 		// Play the appropriate sound

@@ -131,6 +131,10 @@ public class StartTests
             // The tutorial points at the mailbox and only a tap there closes it: the envelope's tutorial follows.
             run.Do("tap MailButton", "wait 1");
             Assert.Contains("Calling Tutorial: spike_03", run.Output);
+            Assert.False(GameObject.Find("GoodiesButton").GetComponent<tk2dUIItem>().enabled);
+            // Stopping a tutorial before its target is tapped gives the other buttons back.
+            TutorialManager.instance.StopTutorial();
+            Assert.True(GameObject.Find("GoodiesButton").GetComponent<tk2dUIItem>().enabled);
 
             MainController.instance.FadeOutToScene("Home");
             run.Do("wait 5");
