@@ -210,6 +210,7 @@ namespace Zappar
 			if (isStarted == false)
 				return;
 			isStarted = false;
+			StopCoroutine("StartCameraDelay");
 			Debug.Log("StopCamera() = "+deviceCamera);
 			StopCameraTracking();
 			if (androidBridge != null)
