@@ -13,20 +13,20 @@ public class AutoScaleTexture : MonoBehaviour
 
     public void ScaleTexture(float oW, float oH)
     {
-        tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
+        tk2dSprite sprite = gameObject.GetComponent<tk2dSprite>();
         // Resets the scale first, so the bounds are measured at natural size and repeated calls do
         // not compound.
-        component.scale = new Vector3(1f, 1f, 1f);
+        sprite.scale = new Vector3(1f, 1f, 1f);
         // This stretches without keeping the aspect ratio. A 50-wide sprite with oW of 100 gets an
         // x scale of 2.
-        float x = oW / component.GetBounds().size.x;
-        float y = oH / component.GetBounds().size.y;
-        component.scale = new Vector3(x, y, 1f);
+        float x = oW / sprite.GetBounds().size.x;
+        float y = oH / sprite.GetBounds().size.y;
+        sprite.scale = new Vector3(x, y, 1f);
     }
 
     public void RevertTexture()
     {
-        tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
-        component.scale = new Vector3(1f, 1f, 1f);
+        tk2dSprite sprite = gameObject.GetComponent<tk2dSprite>();
+        sprite.scale = new Vector3(1f, 1f, 1f);
     }
 }

@@ -11,20 +11,20 @@ public class AutoScaleXY : MonoBehaviour
 
 	public void ScaleTexture()
 	{
-		tk2dSprite component = GetComponent<tk2dSprite>();
-		component.scale = Vector3.one;
+		tk2dSprite sprite = GetComponent<tk2dSprite>();
+		sprite.scale = Vector3.one;
 		// Extents are half-sizes, so the larger side ends up 2 × AutoScaleSize across.
-		float num = AutoScaleSize / component.GetBounds().extents.x;
-		float num2 = AutoScaleSize / component.GetBounds().extents.y;
+		float scaleX = AutoScaleSize / sprite.GetBounds().extents.x;
+		float scaleY = AutoScaleSize / sprite.GetBounds().extents.y;
 		// Uses the smaller factor so the sprite fits inside the box. forceX always fits the width
 		// instead.
-		if (num < num2 || forceX)
+		if (scaleX < scaleY || forceX)
 		{
-			component.scale = new Vector3(num, num, 1f);
+			sprite.scale = new Vector3(scaleX, scaleX, 1f);
 		}
 		else
 		{
-			component.scale = new Vector3(num2, num2, 1f);
+			sprite.scale = new Vector3(scaleY, scaleY, 1f);
 		}
 	}
 }

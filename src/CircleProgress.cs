@@ -24,19 +24,19 @@ public class CircleProgress : MonoBehaviour
 	{
         if (percent < 0f) percent = 0f;
         if (percent > 1f) percent = 1f;
-        GameObject gameObject = transform.Find("Mask1").gameObject;
-        GameObject gameObject2 = transform.Find("Mask2").gameObject;
+        GameObject mask1 = transform.Find("Mask1").gameObject;
+        GameObject mask2 = transform.Find("Mask2").gameObject;
         // Mask1 covers the first half, turning up to -180°. Mask2 then turns for the second half.
         // At 0.75, Mask1 sits at 180° and Mask2 at -90°.
         if (percent >= 0f && percent <= 0.5f)
         {
-            gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 360f * -percent);
-            gameObject2.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+            mask1.transform.localRotation = Quaternion.Euler(0f, 0f, 360f * -percent);
+            mask2.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
         }
         else
         {
-            gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
-            gameObject2.transform.localRotation = Quaternion.Euler(0f, 0f, 360f * -(percent - 0.5f));
+            mask1.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
+            mask2.transform.localRotation = Quaternion.Euler(0f, 0f, 360f * -(percent - 0.5f));
         }
 	}
 }

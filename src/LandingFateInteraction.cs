@@ -21,17 +21,17 @@ public class LandingFateInteraction : LandingInteraction
     protected override void AddHandlers()
     {
         base.AddHandlers();
-        FateAnimator component = GetComponent<FateAnimator>();
-        component.AnimationCompleted += HandleAnimationComplete;
-        component.AnimationEventTriggered += HandleAnimationTrigger;
+        FateAnimator fate = GetComponent<FateAnimator>();
+        fate.AnimationCompleted += HandleAnimationComplete;
+        fate.AnimationEventTriggered += HandleAnimationTrigger;
     }
 
     protected override void RemoveHandlers()
     {
         base.RemoveHandlers();
-        FateAnimator component = GetComponent<FateAnimator>();
-        component.AnimationCompleted -= HandleAnimationComplete;
-        component.AnimationEventTriggered -= HandleAnimationTrigger;
+        FateAnimator fate = GetComponent<FateAnimator>();
+        fate.AnimationCompleted -= HandleAnimationComplete;
+        fate.AnimationEventTriggered -= HandleAnimationTrigger;
     }
 
     /// <summary>
@@ -43,8 +43,8 @@ public class LandingFateInteraction : LandingInteraction
         {
             return;
         }
-        FateAnimator component = GetComponent<FateAnimator>();
-        if (component == null || component.IsPlaying())
+        FateAnimator fate = GetComponent<FateAnimator>();
+        if (fate == null || fate.IsPlaying())
         {
             return;
         }
@@ -55,6 +55,6 @@ public class LandingFateInteraction : LandingInteraction
             // HostPony is filled in Setup; if MainController was missing it is still null here.
             SoundManager.PlaySound(soundToPlay, HostPony, true, true, 0f, 1f, 1f, true);
         }
-        component.Play(animationName);
+        fate.Play(animationName);
     }
 }
