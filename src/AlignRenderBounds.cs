@@ -6,33 +6,31 @@ using UnityEngine;
 /// </summary>
 public class AlignRenderBounds : MonoBehaviour
 {
-	private Vector3 centerX;
+	private Vector3 startPosition;
 
-	private Vector3 centerOffset;
+	private Vector3 startCenter;
     private void Start()
 	{
-		centerX = transform.localPosition;
+		startPosition = transform.localPosition;
 		// A default Bounds starts at the origin, so the origin is always inside the result.
 		Bounds bounds = default(Bounds);
-		Renderer[] componentsInChildren = transform.GetComponentsInChildren<Renderer>(true);
-		foreach (Renderer renderer in componentsInChildren)
+		foreach (Renderer renderer in transform.GetComponentsInChildren<Renderer>(true))
 		{
 			bounds.Encapsulate(renderer.bounds);
 		}
-		centerOffset = bounds.center;
+		startCenter = bounds.center;
 	}
 
 	private void Update()
 	{
 		Bounds bounds = default(Bounds);
-		Renderer[] componentsInChildren = transform.GetComponentsInChildren<Renderer>(true);
-		foreach (Renderer renderer in componentsInChildren)
+		foreach (Renderer renderer in transform.GetComponentsInChildren<Renderer>(true))
 		{
 			bounds.Encapsulate(renderer.bounds);
 		}
 		// If the content's centre moved by +2 in x, the object moves by -2 from its start. For
 		// example, a start of 5 gives 3.
-		Vector3 vector = centerX - (bounds.center - (transform.localPosition - centerX) - centerOffset);
-		transform.localPosition = new Vector3(vector.x, transform.localPosition.y, transform.localPosition.z);
+		Vector3 aligned = startPosition - (bounds.center - (transform.localPosition - startPosition) - startCenter);
+		transform.localPosition = new Vector3(aligned.x, transform.localPosition.y, transform.localPosition.z);
 	}
 }
