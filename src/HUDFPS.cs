@@ -22,16 +22,15 @@ public class HUDFPS : MonoBehaviour
 		frames++;
 		if (timeleft <= 0f)
 		{
-			float num = accum / (float)frames;
-			string text = string.Format("{0:F2} FPS", num);
-			gameObject.GetComponent<tk2dTextMesh>().text = text + " [" + QualitySettings.GetQualityLevel() + "]";
+			float fps = accum / frames;
+			gameObject.GetComponent<tk2dTextMesh>().text = string.Format("{0:F2} FPS", fps) + " [" + QualitySettings.GetQualityLevel() + "]";
 			// Below 10 the readout is red, below 30 yellow, otherwise green. The text shows the
 			// quality level in brackets.
-			if (num < 10f)
+			if (fps < 10f)
 			{
 				gameObject.GetComponent<tk2dTextMesh>().color = Color.red;
 			}
-			else if (num < 30f)
+			else if (fps < 30f)
 			{
 				gameObject.GetComponent<tk2dTextMesh>().color = Color.yellow;
 			}

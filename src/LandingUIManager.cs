@@ -88,7 +88,7 @@ public class LandingUIManager : UIManager {
 	
 	protected override void HandleClick( tk2dUIItem clickedItem )
 	{
-		switch(((Object)clickedItem).name)
+		switch(clickedItem.name)
 		{
 			case "PlayButton":
 				MainController.instance.FadeOutToScene("Home");
