@@ -455,12 +455,9 @@ public class TableUIManager : UIManager
                         CloseAddItem();
                     else
                     {
+                        // Hiding the refill icon lets CheckFood show and arm it again while its dish is empty.
                         if (tablerunner != null && AddTarget != null)
-                        {
-                            Transform icon = AddTarget.Find("Icon");
-                            HighlightManager.instance.AddHighlight(icon.gameObject, 1.5f, Vector2.zero, 0);
-                            icon.GetComponent<tk2dUIItem>().OnClickUIItem += OpenRefillItem;
-                        }
+                            AddTarget.Find("Icon").gameObject.SetActive(false);
                         CloseAddItem(true);
                     }
                     PulloutMenu.instance.OpenMenu();
