@@ -332,25 +332,26 @@ public class SoundManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The name argument is not read; the current music is always the target.
+	/// The name argument is not read; the current music is always the target. It steps
+	/// currentMusicVolume, which Update makes the music follow.
 	/// </summary>
 	public IEnumerator lowerVolume(string name, float vol){
 		if(currentMusic != string.Empty){
-			while(getVolume(currentMusic) > vol){
-				changeVolume(currentMusic, getVolume(currentMusic) - fadeSpeed);
+			while(currentMusicVolume > vol){
+				currentMusicVolume -= fadeSpeed;
 				yield return null;
 			}
-			changeVolume(currentMusic, vol);
+			currentMusicVolume = vol;
 		}
 	}
 	
 	public IEnumerator raiseVolume(string name, float vol){
 		if(currentMusic != string.Empty){
-			while(getVolume(currentMusic) < vol){
-				changeVolume(currentMusic, getVolume(currentMusic) + fadeSpeed);
+			while(currentMusicVolume < vol){
+				currentMusicVolume += fadeSpeed;
 				yield return null;
 			}
-			changeVolume(currentMusic, vol);
+			currentMusicVolume = vol;
 		}
 	}
 	
@@ -379,7 +380,7 @@ public class SoundManager : MonoBehaviour {
 			holder.transform.parent = sfxholder.transform;
 			Object[] source = Resources.LoadAll("Sounds/SFX/" + gameID);
 			foreach(Object tdr in source){
-				sfx.Add(tdr.name);
+				sfx.Add("SFX/" + gameID + "/" + tdr.name);
 				string d = "SFX/" + gameID + "/" + tdr.name;
 				timePlaying.Add(d, 0f);
 				
@@ -397,7 +398,7 @@ public class SoundManager : MonoBehaviour {
 		Transform t = sfxholder.transform.Find(gameID);
 		if(t != null){
 			foreach(Transform c in t){
-				sfx.Remove(c.name);
+				sfx.Remove("SFX/" + gameID + "/" + c.name);
 				string d = "SFX/" + gameID + "/" + c.name;
 				timePlaying.Remove(d);
 			}
@@ -486,14 +487,15 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Adds a single clip into an existing holder. Nothing happens if gameID was never loaded. The
-	/// clip keeps its own file name as its key.
+	/// Adds a single clip into an existing holder. Nothing happens if gameID was never loaded or
+	/// already holds the clip. The clip keeps its own file name as its key.
 	/// </summary>
 	public static void LoadVoiceOverSpecific(string gameID, string gameIDLoad, string specificName)
 	{
 		if(voiceoverholder.transform.Find(gameID) != null){
 			GameObject holder = voiceoverholder.transform.Find(gameID).gameObject;
 			Object source = Resources.Load("Sounds/VoiceOver/" + gameIDLoad + "/" + specificName);
+			if(holder.transform.Find(source.name) != null) return;
 			vo.Add(source.name);
 			string d = "VoiceOver/" + gameID + "/" + source.name;
 			timePlaying.Add(d, 0f);
@@ -527,9 +529,9 @@ public class SoundManager : MonoBehaviour {
 	private static bool isVoiceoverPlaying = false;
 
 	public static AudioSource PlayVoiceOver(string name, string gameID, float delay = 0f, bool dontOverride = false, bool isChain = false){
-		// A call from outside a chain clears isVoiceoverPlaying, so a dontOverride request here
-		// can still play.
-		if(!isChain){
+		// A call from outside a chain clears isVoiceoverPlaying once no chain is queued (one
+		// dropped by StopVoiceOver leaves it set), so a dontOverride request here can play again.
+		if(!isChain && (voiceoverChain == null || voiceoverChain.Count == 0)){
 			isVoiceoverPlaying = false;
 		}
 
@@ -538,10 +540,11 @@ public class SoundManager : MonoBehaviour {
 			pitch = SaveManager.MinorCharacterPitches[gameID];
 		}
 
-		// With dontOverride, nothing starts while a chain holds isVoiceoverPlaying. The same line
-		// is not restarted while it is still inside its clip length plus gap.
+		// With dontOverride, nothing from outside the chain starts while a chain holds
+		// isVoiceoverPlaying. The same line is not restarted while it is still inside its clip
+		// length plus gap.
 		if(dontOverride){
-			if(!isVoiceoverPlaying){
+			if(!isVoiceoverPlaying || isChain){
 				if(currentVoiceOver == null){
 					StopVoiceOver(true);
 					currentVoiceOver = SoundManager.PlaySound("VoiceOver/" + gameID + "/" + name, true, false, delay, pitch);

@@ -196,4 +196,60 @@ public class StartTests
             Assert.False(SoundManager.isPlayingSound("sfx9_general_tap"));
         }
     }
+
+    [Fact]
+    public void ChainedLinesThatMustNotOverridePlayInTurnAndHoldOffSuchALineFromOutside()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+            run.Do("wait 1");
+            // A line loaded on its own twice is held once. Blank clips last no time, so a line takes its 0.5 s gap.
+            SoundManager.LoadVoiceOverSpecific("Spike", "Spike", "spike_a");
+            SoundManager.LoadVoiceOverSpecific("Spike", "Spike", "spike_a");
+            SoundManager.LoadVoiceOverSpecific("Spike", "Spike", "spike_b");
+            bool finished = false;
+            SoundManager.OnVOFinishCallback += () => finished = true;
+            SoundManager.PlayVoiceOverChain(new[] { "spike_a", "spike_b" }, "Spike", 0f, true);
+            run.Do("wait 0.1");
+            Assert.Equal("VoiceOver/Spike/spike_a", SoundManager.currentVoiceOverPath);
+            SoundManager.PlayVoiceOver("spike_b", "Spike", 0f, true);
+            Assert.Equal("VoiceOver/Spike/spike_a", SoundManager.currentVoiceOverPath);
+            run.Do("wait 0.6");
+            Assert.Equal("VoiceOver/Spike/spike_b", SoundManager.currentVoiceOverPath);
+            Assert.False(finished);
+            run.Do("wait 0.6");
+            Assert.True(finished);
+            Assert.Empty(EngineHost.Errors);
+        }
+    }
+
+    [Fact]
+    public void MutingReachesAGamesOwnSoundsAndLoweredMusicSettlesAtItsLevel()
+    {
+        string folder = Path.Combine(Resources.Root, "Sounds", "SFX", "TestGame");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, "sfx_test.ogg"), new byte[0]);
+        try
+        {
+            using (GameRun run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => Application.loadedLevelName == "Title"));
+                SoundManager.LoadSFX("TestGame");
+                SoundManager.MuteSFX(true);
+                Assert.True(SoundManager.soundObject.Find("SFX/TestGame/sfx_test").audio.mute);
+                Assert.True(SoundManager.soundObject.Find("sfx9_general_tap").audio.mute);
+
+                // The title's music, asked to go well below its level with no line playing, gets there and stays.
+                run.Do("wait 1");
+                SoundManager.Instance.StartCoroutine(SoundManager.Instance.lowerVolume(SoundManager.currentMusic, 0.1f));
+                run.Do("wait 1");
+                Assert.Equal(0.1f, SoundManager.getVolume(SoundManager.currentMusic), 3);
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
 }
