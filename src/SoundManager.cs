@@ -380,8 +380,8 @@ public class SoundManager : MonoBehaviour {
 			holder.transform.parent = sfxholder.transform;
 			Object[] source = Resources.LoadAll("Sounds/SFX/" + gameID);
 			foreach(Object tdr in source){
-				sfx.Add("SFX/" + gameID + "/" + tdr.name);
 				string d = "SFX/" + gameID + "/" + tdr.name;
+				sfx.Add(d);
 				timePlaying.Add(d, 0f);
 				
 				string e = "Sounds/SFX/" + gameID + "/" + tdr.name;
@@ -398,8 +398,8 @@ public class SoundManager : MonoBehaviour {
 		Transform t = sfxholder.transform.Find(gameID);
 		if(t != null){
 			foreach(Transform c in t){
-				sfx.Remove("SFX/" + gameID + "/" + c.name);
 				string d = "SFX/" + gameID + "/" + c.name;
+				sfx.Remove(d);
 				timePlaying.Remove(d);
 			}
 			GameObject.Destroy(t.gameObject);
